@@ -1,0 +1,8 @@
+using Valsafen;
+using UnityEngine;
+using UnityEngine.Networking;
+
+[ExecuteInEditMode]
+public class StreamingModelPreview : MonoBehaviour
+{
+}
