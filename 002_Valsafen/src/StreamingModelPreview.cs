@@ -1,6 +1,5 @@
 using Valsafen;
 using UnityEngine;
-using UnityEngine.Networking;
 
 [ExecuteInEditMode]
 public class StreamingModelPreview : MonoBehaviour

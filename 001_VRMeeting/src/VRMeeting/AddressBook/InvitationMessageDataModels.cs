@@ -1,5 +1,4 @@
 using System;
-using HTC.UnityPlugin.ColliderEvent;
 
 namespace VRMeeting.AddressBook
 {

@@ -1,0 +1,22 @@
+// Stand-in for UnityEngine.Application: the platform is chosen by the host (StandIn.Engine.Platform).
+namespace UnityEngine
+{
+    public static class Application
+    {
+        public static RuntimePlatform platform => StandIn.Engine.Platform;
+
+        public static bool isPlaying => StandIn.Engine.IsBooted;
+    }
+
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0,
+        OSXPlayer = 1,
+        WindowsPlayer = 2,
+        WindowsEditor = 7,
+        IPhonePlayer = 8,
+        Android = 11,
+        LinuxPlayer = 13,
+        LinuxEditor = 16
+    }
+}

@@ -1,0 +1,32 @@
+// Stand-in for UnityEngine.Material and Shader.PropertyToID: a material keeps its properties by id;
+// nothing is rendered.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Material : Object
+    {
+        private readonly Dictionary<int, Vector4> m_Vectors = new Dictionary<int, Vector4>();
+
+        public Material(Shader shader) { }
+
+        public Vector4 GetVector(int nameID) => m_Vectors.TryGetValue(nameID, out var v) ? v : Vector4.zero;
+
+        public void SetVector(int nameID, Vector4 value) => m_Vectors[nameID] = value;
+    }
+
+    public class Shader : Object
+    {
+        private static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
+
+        public static int PropertyToID(string name)
+        {
+            if (!s_Ids.TryGetValue(name, out var id))
+            {
+                id = s_Ids.Count + 1;
+                s_Ids[name] = id;
+            }
+            return id;
+        }
+    }
+}

@@ -1,0 +1,27 @@
+// Test helper: does the host's part (boots the engine stand-in with both products' content).
+using System;
+using System.IO;
+using StandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Host
+{
+    public static readonly string RepoRoot = FindRoot();
+
+    private static string FindRoot()
+    {
+        var dir = AppContext.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(dir, "001_VRMeeting")))
+        {
+            dir = Path.GetDirectoryName(dir);
+        }
+        return dir;
+    }
+
+    public static void Boot()
+    {
+        Engine.Boot(Path.Combine(RepoRoot, "001_VRMeeting"), Path.Combine(RepoRoot, "002_Valsafen"));
+    }
+}
