@@ -21,6 +21,8 @@ namespace UnityEngine
             set { if (m_GameObject != null) m_GameObject.name = value; else base.name = value; }
         }
 
+        public bool CompareTag(string t) => m_GameObject.tag == t;
+
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
 
         public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
