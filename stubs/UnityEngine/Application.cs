@@ -6,6 +6,9 @@ namespace UnityEngine
         public static RuntimePlatform platform => StandIn.Engine.Platform;
 
         public static bool isPlaying => StandIn.Engine.IsBooted;
+
+        /// <summary>The first content root's Assets folder (its ProjectSettings/ lies beside it).</summary>
+        public static string dataPath => System.IO.Path.Combine(StandIn.Engine.ContentRoots[0], "Assets");
     }
 
     public enum RuntimePlatform
