@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
@@ -33,6 +34,15 @@ namespace Backend
             s_Listener.Prefixes.Add(BaseUrl + "/");
             s_Listener.Start();
             Task.Run(Serve);
+            // Each route file beside this one has a static Register(JsonNode settings).
+            var settings = JsonNode.Parse(File.ReadAllText(serverJsonPath));
+            foreach (var type in typeof(Server).Assembly.GetTypes())
+            {
+                if (type.Namespace == "Backend" && type.GetMethod("Register") is MethodInfo register)
+                {
+                    register.Invoke(null, new object[] { settings });
+                }
+            }
         }
 
         /// <summary>Registers the handler of "METHOD /path" (the path without its query string).</summary>

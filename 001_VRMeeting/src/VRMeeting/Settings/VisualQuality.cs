@@ -1,0 +1,9 @@
+namespace VRMeeting.Settings
+{
+    public enum VisualQuality
+    {
+        Low,
+        Mid,
+        High
+    }
+}
