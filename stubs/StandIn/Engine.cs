@@ -66,6 +66,7 @@ namespace StandIn
             Platform = RuntimePlatform.WindowsPlayer;
             ContentRoots = contentRoots.Select(Path.GetFullPath).ToArray();
             AssetLoader.Reset();
+            VRDevices.Reset();
             LoadLayers();
             IsBooted = true;
             foreach (var m in LoadAssemblies().SelectMany(a => a.GetTypes()).SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))

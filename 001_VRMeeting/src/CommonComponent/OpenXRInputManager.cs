@@ -553,7 +553,7 @@ namespace CommonComponent
         {
             // A direction is reported only on the frame the touchpad press goes down. Pressing it
             // again is needed to get another direction.
-            bool isTouchPadPressDown = GetPressDown(ButtonId.TOUCH_PAD, handId);
+            bool isTouchPadPressDown = GetPressDown(IControllerManager.ButtonId.TOUCH_PAD, handId);
             if (isTouchPadPressDown == false)
             {
                 return IControllerManager.TouchPadDirection.NONE;
@@ -569,9 +569,8 @@ namespace CommonComponent
                 return IControllerManager.TouchPadDirection.NONE;
             }
 
-            // The axis is read through GetTouchPadAxis, which returns zero unless the pad counts
-            // as held this frame. A zero axis falls through every branch below and gives NONE.
-            var touchPadAxis = GetTouchPadAxis(handId);
+            // The press goes down this frame, so the axis is read without the held check.
+            var touchPadAxis = GetTouchPadAxisWithoutPressCheck(handId);
             // The quadrant is picked by the signs of x and y, and the larger magnitude decides
             // between horizontal and vertical. For example (0.6, 0.3) gives RIGHT and (0.3, -0.6)
             // gives DOWN. Equal magnitudes such as (0.5, 0.5) go to UP or DOWN.
@@ -651,7 +650,7 @@ namespace CommonComponent
         /// </summary>
         public override Vector2 GetTouchPadAxis(Hand handId)
         {
-            var isTouchPadPress = GetPress(ButtonId.TOUCH_PAD, handId);
+            var isTouchPadPress = GetPress(IControllerManager.ButtonId.TOUCH_PAD, handId);
             if (isTouchPadPress == false)
             {
                 return Vector2.zero;
