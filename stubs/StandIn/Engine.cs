@@ -67,6 +67,7 @@ namespace StandIn
             ContentRoots = contentRoots.Select(Path.GetFullPath).ToArray();
             AssetLoader.Reset();
             PlayerPrefs.Clear();
+            VRDevices.Reset();
             LoadLayers();
             IsBooted = true;
             foreach (var m in LoadAssemblies().SelectMany(a => a.GetTypes()).SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
