@@ -10,7 +10,7 @@ public static partial class Program
 {
     private static readonly Dictionary<string, Action<string>> Commands = new Dictionary<string, Action<string>>
     {
-        ["frames"] = arg => Engine.Step(int.Parse(arg)),
+        ["frames"] = arg => Engine.RunUntil(() => false, int.Parse(arg)),
     };
 
     public static void Main(string[] args)
@@ -19,6 +19,7 @@ public static partial class Program
         Engine.EchoLog = true;
         Engine.Boot(Path.Combine(root, "001_VRMeeting"), Path.Combine(root, "002_Valsafen"));
         SetupVrSystem();
+        SetupAssistant();
         Engine.Step();
         string line;
         while ((line = Console.ReadLine()) != null)

@@ -125,7 +125,8 @@ namespace StandIn
             {
                 foreach (var child in children)
                 {
-                    Build(child.AsObject(), t, nodes);
+                    // go.transform: a RectTransform entry has replaced the Transform t.
+                    Build(child.AsObject(), go.transform, nodes);
                 }
             }
             return go;

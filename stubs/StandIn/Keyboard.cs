@@ -1,5 +1,6 @@
 // Part of the host control: the keyboard a user would press. A pressed key is down during the next
-// frame (Input.GetKeyDown), as Unity reports a key press once.
+// frame (Input.GetKeyDown), as Unity reports a key press once; typed text goes into the focused input
+// field.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,6 +13,9 @@ namespace StandIn
         private static int s_DownFrame = -1;
 
         public static void Press(KeyCode key) => s_Pressed.Add(key);
+
+        /// <summary>Types text into the focused input field; false when none is focused.</summary>
+        public static bool Type(string text) => TMPro.TMP_InputField.TypeIntoFocused(text);
 
         internal static bool IsDown(KeyCode key)
         {

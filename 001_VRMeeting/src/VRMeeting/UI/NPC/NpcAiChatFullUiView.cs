@@ -7,7 +7,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using VRMeeting.AI;
-using VRMeeting.Log;
 using VRMeeting.Menu.InteractionMenu;
 using VRMeeting.UI.NPC;
 using VRMeeting.UI.Util;

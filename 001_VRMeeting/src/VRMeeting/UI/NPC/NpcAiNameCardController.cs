@@ -4,9 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using VRMeeting.AI;
 using VRMeeting.Events.Assistant;
-using VRMeeting.NPC.Data;
 using VRMeeting.UI.Event;
-using VRMeeting.UI.LoadingUi;
 
 namespace VRMeeting.UI.NPC
 {
