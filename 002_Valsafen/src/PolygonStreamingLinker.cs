@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.Rendering;
-using UnityEngine.Experimental.GlobalIllumination;
 using UnityEngine.Networking;
 using UnityEngine.Serialization;
-using UnityEngine.Experimental.Rendering;
 
 public static class PolygonStreamingLinker
 {

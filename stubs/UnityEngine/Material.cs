@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Material and Shader.PropertyToID: a material keeps its properties by id;
-// nothing is rendered.
+// Stand-in for UnityEngine.Material and Shader.PropertyToID: a material keeps its properties by id
+// (a copy takes the source's); nothing is rendered.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,8 +7,22 @@ namespace UnityEngine
     public class Material : Object
     {
         private readonly Dictionary<int, Vector4> m_Vectors = new Dictionary<int, Vector4>();
+        private readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
 
         public Material(Shader shader) { }
+
+        public Material(Material source)
+        {
+            m_Vectors = new Dictionary<int, Vector4>(source.m_Vectors);
+            m_Floats = new Dictionary<int, float>(source.m_Floats);
+            color = source.color;
+        }
+
+        public Color color { get; set; } = Color.white;
+
+        public float GetFloat(string name) => m_Floats.TryGetValue(Shader.PropertyToID(name), out var f) ? f : 0f;
+
+        public void SetFloat(string name, float value) => m_Floats[Shader.PropertyToID(name)] = value;
 
         public Vector4 GetVector(int nameID) => m_Vectors.TryGetValue(nameID, out var v) ? v : Vector4.zero;
 

@@ -19,6 +19,12 @@ namespace UnityEngine
             }
         }
 
+        public Vector2 anchoredPosition
+        {
+            get => localPosition;
+            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
+        }
+
         public Vector3 anchoredPosition3D
         {
             get => localPosition;

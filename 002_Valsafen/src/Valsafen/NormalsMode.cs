@@ -1,0 +1,10 @@
+namespace Valsafen
+{
+    /// <summary>
+    /// How a streamed mesh gets its normals.
+    /// </summary>
+    public enum NormalsMode
+    {
+        CALCULATEFROMTHETRIANGLES
+    }
+}
