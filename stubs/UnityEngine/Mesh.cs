@@ -22,7 +22,7 @@ namespace UnityEngine
 
         public Vector3[] normals { get; set; } = new Vector3[0];
 
-        public Bounds bounds { get; set; }
+        public Bounds bounds { get; private set; }
 
         public int subMeshCount
         {
@@ -49,8 +49,6 @@ namespace UnityEngine
         }
 
         public void SetTriangles(int[] triangles, int submesh) => m_SubMeshes[submesh] = (int[])triangles.Clone();
-
-        public int[] GetTriangles(int submesh) => (int[])m_SubMeshes[submesh].Clone();
 
         public void RecalculateBounds()
         {

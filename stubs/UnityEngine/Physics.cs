@@ -15,14 +15,11 @@ namespace UnityEngine
             this.origin = origin;
             this.direction = direction.normalized;
         }
-
-        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
     }
 
@@ -51,10 +48,9 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
 
-        protected override Bounds LocalBounds => new Bounds(center, size);
+        protected override Bounds LocalBounds => new Bounds(Vector3.zero, size);
     }
 
     public class MeshCollider : Collider
@@ -76,7 +72,7 @@ namespace UnityEngine
                     && d <= maxDistance && (!found || d < hitInfo.distance))
                 {
                     found = true;
-                    hitInfo = new RaycastHit { collider = c, point = ray.GetPoint(d), distance = d };
+                    hitInfo = new RaycastHit { collider = c, distance = d };
                 }
             }
             return found;

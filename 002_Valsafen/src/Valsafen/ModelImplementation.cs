@@ -156,7 +156,7 @@ namespace Valsafen
             }
             if (request.result != UnityWebRequest.Result.Success)
             {
-                throw new IOException($"{url}: {request.error}");
+                throw new IOException(request.error);
             }
             return request.downloadHandler.data;
         }

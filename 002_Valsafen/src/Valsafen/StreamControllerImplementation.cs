@@ -82,9 +82,12 @@ namespace Valsafen
         {
             m_models = models.Where(m => !m.IsDiscarded).ToList();
             m_loading.RemoveWhere(m => !m_models.Contains(m));
-            foreach (var model in m_models.Where(m_loading.Add))
+            foreach (var model in m_models)
             {
-                _ = model.Load(m_options.MaxDownloadSizeInMB, cancellationToken);
+                if (m_loading.Add(model))
+                {
+                    _ = model.Load(m_options.MaxDownloadSizeInMB, cancellationToken);
+                }
             }
             if (camera == null)
             {
