@@ -21,6 +21,7 @@ public static partial class Program
         SetupVrSystem();
         SetupAssistant();
         Engine.Step();
+        SetupStreaming(args);
         string line;
         while ((line = Console.ReadLine()) != null)
         {
