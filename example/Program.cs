@@ -19,6 +19,7 @@ public static partial class Program
         Engine.EchoLog = true;
         Engine.Boot(Path.Combine(root, "001_VRMeeting"), Path.Combine(root, "002_Valsafen"));
         SetupVrSystem();
+        SetupWebView();
         Engine.Step();
         string line;
         while ((line = Console.ReadLine()) != null)

@@ -125,7 +125,7 @@ namespace StandIn
             {
                 foreach (var child in children)
                 {
-                    Build(child.AsObject(), t, nodes);
+                    Build(child.AsObject(), go.transform, nodes);
                 }
             }
             return go;

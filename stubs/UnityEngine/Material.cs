@@ -7,12 +7,18 @@ namespace UnityEngine
     public class Material : Object
     {
         private readonly Dictionary<int, Vector4> m_Vectors = new Dictionary<int, Vector4>();
+        private readonly Dictionary<string, Vector2> m_TextureScales = new Dictionary<string, Vector2>();
 
         public Material(Shader shader) { }
 
         public Vector4 GetVector(int nameID) => m_Vectors.TryGetValue(nameID, out var v) ? v : Vector4.zero;
 
         public void SetVector(int nameID, Vector4 value) => m_Vectors[nameID] = value;
+
+        /// <summary>The draw order; 2000 (geometry) is the default shader's.</summary>
+        public int renderQueue { get; set; } = 2000;
+
+        public void SetTextureScale(string name, Vector2 scale) => m_TextureScales[name] = scale;
     }
 
     public class Shader : Object

@@ -98,7 +98,7 @@ namespace SelteRen
                     if(VRMeeting.Version.IsChinaSku)
                     {
                         Debug.Log("[VuplexWebView::Awake] SetUserAgent IsChinaSku: true");
-                        if (VRMeeting.PDSSettingsUtils.ForceStageServerLocationConfig)
+                        if (VRMeeting.Utility.PDSSettingsUtils.ForceStageServerLocationConfig)
                         {
                             Web.SetUserAgent("VFBCN_avatar " + stageUserAgent);
                         }
@@ -109,7 +109,7 @@ namespace SelteRen
                     }
                     else
                     {
-                        if (VRMeeting.PDSSettingsUtils.ForceStageServerLocationConfig)
+                        if (VRMeeting.Utility.PDSSettingsUtils.ForceStageServerLocationConfig)
                         {
                             Debug.Log("[VuplexWebView::Awake] SetUserAgent Stage");
                             Web.SetUserAgent(stageUserAgent);

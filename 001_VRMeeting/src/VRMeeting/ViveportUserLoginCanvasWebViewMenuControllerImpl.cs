@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using Vuplex.WebView;
-using Vuplex.WebView.Web;
-using Cysharp.Threading.Tasks;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using VRMeeting.Events.ViewerMode;
