@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Mesh and MeshFilter: a mesh holds vertices, normals and triangle lists
+// Stand-in for UnityEngine.Mesh: a mesh holds vertices, normals and triangle lists
 // (one per submesh) and computes its bounds and normals; nothing is uploaded or drawn.
 using System.Collections.Generic;
 using System.Linq;
@@ -74,10 +74,5 @@ namespace UnityEngine
             }
             normals = n.Select(v => v.normalized).ToArray();
         }
-    }
-
-    public class MeshFilter : Component
-    {
-        public Mesh sharedMesh { get; set; }
     }
 }

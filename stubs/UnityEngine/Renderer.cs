@@ -10,6 +10,12 @@ namespace UnityEngine
 
         public Material[] sharedMaterials { get; set; } = new Material[0];
 
+        public Material sharedMaterial
+        {
+            get => sharedMaterials.Length > 0 ? sharedMaterials[0] : null;
+            set => sharedMaterials = new[] { value };
+        }
+
         public LightProbeUsage lightProbeUsage { get; set; } = LightProbeUsage.BlendProbes;
     }
 
