@@ -21,6 +21,7 @@ public static partial class Program
         SetupVrSystem();
         Engine.Step();
         SetupStreaming(args);
+        SetupModels();
         string line;
         while ((line = Console.ReadLine()) != null)
         {

@@ -36,6 +36,9 @@ namespace StandIn
         /// <summary>The platform Application.platform reports; set by the host.</summary>
         public static RuntimePlatform Platform { get; set; } = RuntimePlatform.WindowsPlayer;
 
+        /// <summary>The folder Application.persistentDataPath names; set by the host.</summary>
+        public static string PersistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "StandIn", "PersistentData");
+
         /// <summary>The content roots (product folders holding Resources/ and ProjectSettings/).</summary>
         public static IReadOnlyList<string> ContentRoots { get; private set; } = Array.Empty<string>();
 

@@ -8,6 +8,9 @@ namespace UnityEngine
         public static bool isPlaying => StandIn.Engine.IsBooted;
 
         /// <summary>The first content root's Assets folder (its ProjectSettings/ lies beside it).</summary>
+        /// <summary>Where the app keeps its files between runs; the host chooses it (StandIn.Engine.PersistentDataPath).</summary>
+        public static string persistentDataPath => StandIn.Engine.PersistentDataPath;
+
         public static string dataPath => System.IO.Path.Combine(StandIn.Engine.ContentRoots[0], "Assets");
     }
 

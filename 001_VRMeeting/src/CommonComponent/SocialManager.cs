@@ -61,6 +61,19 @@ namespace CommonComponent
             return signInAccount.domain;
         }
 
+        /// <summary>
+        /// The signed-in account's id and name; null until signed in.
+        /// </summary>
+        public string SignInAccountId
+        {
+            get { return signInAccount?.id; }
+        }
+
+        public string SignInAccountName
+        {
+            get { return signInAccount?.name; }
+        }
+
         public bool IsSignInAccount(string accountId)
         {
             return signInAccount != null && signInAccount.id == accountId;

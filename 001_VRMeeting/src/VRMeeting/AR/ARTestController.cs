@@ -1,8 +1,5 @@
 using CommonComponent;
 using UnityEngine;
-using VRMeeting.ARModule;
-using VRMeeting.Npc;
-using VRMeeting.NPC;
 using VRMeeting.NewLobby.Events.UI;
 using VRMeeting.NewLobby;
 

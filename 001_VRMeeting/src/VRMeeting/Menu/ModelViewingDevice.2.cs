@@ -1,25 +1,10 @@
 using CommonComponent;
-using CommonComponent.Utility;
 using CommonComponent.WebService.Entities;
-using CommonComponent.WebService.Utils;
-using IosApiAesCryptography;
-using HTC.UnityPlugin.Multimedia;
-using Newtonsoft.Json;
-using Pngcs;
-using PolygonStreaming;
-using Prosthetic.AssetImporterUtils;
-using RootMotion.FinalIK;
-using SmartLocalization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
-using UnityEngine.SceneManagement;
-using VikingCrew.Tric.Core;
-using VikingCrew.Tric.Unity;
-using VRMeeting.Avatar;
-using VRMeeting.CrossScene;
 using VRMeeting.Events.Draw3D;
 using VRMeeting.Events.Emoji;
 using VRMeeting.Events.LaserPen;
@@ -27,14 +12,9 @@ using VRMeeting.Events.PlacedObjects;
 using VRMeeting.Events.ScreenCapture;
 using VRMeeting.Session;
 using VRMeeting.Settings;
-using VRMeeting.SpeechTranscripter;
 using VRMeeting.TimeUtils;
-using VRMeeting.UI;
-using VRMeeting.UI.Buttons;
-using VRMeeting.UIFaceCamera;
 using VRMeeting.Users;
 using VRMeeting.Utility;
-using VRMeeting.Voting;
 
 namespace VRMeeting.Menu
 {

@@ -1,33 +1,21 @@
 using AssetBundleTool;
-using Caress;
-using Caress.STX;
-using Caress.STX.SonyFormat.Player;
 using CommonComponent;
-using CommonComponent.PlayerAvatar.Humanoid;
-using CommonComponent.VR;
-using Grpc.Core;
-using LightBuzz.Jpeg;
-using RestSharp;
-using Valsafen.PolygonStreaming;
-using VALSAFEN_PolygonStreaming;
+using CommonComponent.WebService.Entities;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
 using System.IO.Compression;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using TriLibCore;
-using TriLibCore.General;
-using TriLibCore.Interfaces;
-using TriLibCore.Utils;
-using UniRx;
-using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Rendering;
 using UnityEngine.Serialization;
-using UnityEngine.Video;
-using VRMeeting.Annotation;
-using VRMeeting.Caress;
-using VRMeeting.Emoji;
 using VRMeeting.Events;
 using VRMeeting.Events.Annotation;
-using VRMeeting.Events.CoHost;
 using VRMeeting.Events.Draw3D;
 using VRMeeting.Events.Emoji;
 using VRMeeting.Events.HostControl;
@@ -40,26 +28,19 @@ using VRMeeting.Events.Multiplayer.HostControl;
 using VRMeeting.Events.PDS;
 using VRMeeting.Events.PDS.UI;
 using VRMeeting.Events.PlacedObjects;
-using VRMeeting.Events.SavedContents;
 using VRMeeting.Events.ScreenCapture;
 using VRMeeting.Events.Settings;
-using VRMeeting.Events.StickyNotes;
 using VRMeeting.Events.SyncMenu;
 using VRMeeting.Events.TelemetryEvents;
 using VRMeeting.Events.UI;
 using VRMeeting.Events.WebRequest;
 using VRMeeting.Gizmo3D;
-using VRMeeting.HostControl;
-using VRMeeting.LaserPen;
 using VRMeeting.Menu;
 using VRMeeting.Multiplayer;
 using VRMeeting.NoneVR.UICanvas;
 using VRMeeting.Optimization.Memory;
-using VRMeeting.PlacedObjects;
 using VRMeeting.RecordMemory;
-using VRMeeting.ScreenCapture;
-using VRMeeting.StickyNote;
-using VRMeeting.Utils;
+using VRMeeting.Utility;
 
 namespace VRMeeting.Menu
 {
@@ -641,5 +622,822 @@ namespace VRMeeting.Menu
             EventBus.StartListeningEvent<VRMeeting.Events.Settings.SetPolygonStreamingBudgetByQualitySettingsEvent>(OnSetPolygonStreamingBudgetByQualitySettingsEvent);
             EventBus.StartListeningEvent<VRMeeting.Events.Settings.RetrievePolygonStreamingBudgetEvent>(OnRetrievePolygonStreamingBudgetEvent);
         }
+
+        void OnDisable()
+        {
+            Debug.Log("[ModelViewingDevice][OnDisable] " + gameObject.GetInstanceID());
+            // Every handler OnEnable subscribed is removed, so a disabled or destroyed device no
+            // longer reacts and the next OnEnable does not subscribe twice.
+            EventBus.StopListeningEvent<OtherPlayerJoinedRoomEvent>(OnOtherPlayerJoinedRoom);
+            EventBus.StopListeningEvent<PlayerJoinedRoomEvent>(OnPlayerJoinedRoomEvent);
+            EventBus.StopListeningEvent<PlayerReJoinedRoomEvent>(OnPlayerReJoinedRoomEvent);
+            EventBus.StopListeningEvent<VRMeetingMultiplayerAskToRefresh3DModelDataEvent>(OnVRMeetingMultiplayerAskToRefresh3DModelDataEvent);
+            EventBus.StopListeningEvent<OtherPlayerLeftRoomEvent>(OnOtherPlayerLeftRoom);
+            EventBus.StopListeningEvent<PlayerLeftRoomEvent>(OnPlayerLeftRoomEvent);
+            EventBus.StopListeningEvent<Open3DModelFileEvent>(On3DModelFileClicked);
+            EventBus.StopListeningEvent<VRMeetingMultiplayerPlay3DModelEvent>(OnPlay3DModel);
+            EventBus.StopListeningEvent<VRMeetingMultiplayerClose3DModelEvent>(OnBeingRequestedToCloseModel);
+            EventBus.StopListeningEvent<StopAllMySharingEvent>(OnStopAllMySharing);
+            EventBus.StopListeningEvent<ClearSelfSharedModelsEvent>(OnClearSelfSharedModels);
+            EventBus.StopListeningEvent<HostControlBeRequestedToLockShareEvent>(OnHostControlBeRequestedToLockShareEvent);
+            EventBus.StopListeningEvent<VRMeetingMultiplayerUpdateClosed3DModelEvent>(OnUpdateClosed3DModel);
+            EventBus.StopListeningEvent<VRMeetingMultiplayerPlayNew3DModelEvent>(OnVRMeetingMultiplayerPlayNew3DModelEvent);
+            EventBus.StopListeningEvent<PDSSyncMenuIsOpenedEvent>(OnSyncMenuIsOpenedEvent);
+            EventBus.StopListeningEvent<PDSSyncMenuIsClosedEvent>(OnSyncMenuIsClosedEvent);
+            EventBus.StopListeningEvent<PDSDraw3DDeviceEnableEvent>(OnDraw3DDeviceEnabledOrDisabled);
+            EventBus.StopListeningEvent<PDSDraw3DOptionMenuEnableEvent>(OnDraw3DOptionMenuEnabledOrDisabled);
+            EventBus.StopListeningEvent<CreateSelfLaserPenEvent>(OnCreateSelfLaserPenEvent);
+            EventBus.StopListeningEvent<DestroySelfLaserPenEvent>(OnDestroySelfLaserPenEvent);
+            EventBus.StopListeningEvent<CreateLaserPenOptionMenuEvent>(OnCreateLaserPenOptionMenuEvent);
+            EventBus.StopListeningEvent<DestroyLaserPenOptionMenuEvent>(OnDestroyLaserPenOptionMenuEvent);
+            EventBus.StopListeningEvent<EnableSelfEmojiEvent>(OnEmojiEnabled);
+            EventBus.StopListeningEvent<CreateEmojiOptionMenuEvent>(OnCreateEmojiOptionMenuEvent);
+            EventBus.StopListeningEvent<DestroyEmojiOptionMenuEvent>(OnDestroyEmojiOptionMenuEvent);
+            EventBus.StopListeningEvent<PDSCreateAnnotationToolEvent>(OnCreateAnnotationToolEvent);
+            EventBus.StopListeningEvent<PDSOpenAnnotationOptionMenuEvent>(OnOpenAnnotationOptionMenuEvent);
+            EventBus.StopListeningEvent<PDSCloseAnnotationOptionMenuEvent>(OnCloseAnnotationOptionMenuEvent);
+            EventBus.StopListeningEvent<CreateScreenCaptureToolEvent>(OnCreateScreenCaptureTool);
+            EventBus.StopListeningEvent<DestroyScreenCaptureToolEvent>(OnDestroyScreenCaptureTool);
+            EventBus.StopListeningEvent<CreateScreenCaptureOptionMenuEvent>(OnCreateScreenCaptureOptionMenuEvent);
+            EventBus.StopListeningEvent<DestroyScreenCaptureOptionMenuEvent>(OnDestroyScreenCaptureOptionMenuEvent);
+            EventBus.StopListeningEvent<ModelPlacingMenuEnabledEvent>(OnModelPlacingMenuEnabled);
+            EventBus.StopListeningEvent<ModelPlacingMenuDisabledEvent>(OnModelPlacingMenuDisabled);
+            EventBus.StopListeningEvent<UiStartDragEvent>(OnUiStartDrag);
+            EventBus.StopListeningEvent<UiStopDragEvent>(OnUiStopDrag);
+            EventBus.StopListeningEvent<PDSSettingsChangedEvent>(OnPDSSettingsChangedEvent);
+            EventBus.StopListeningEvent<VRMeetingMultiplayerOtherUserSettingsAllowPermissionRequestChangeEvent>(OnVRMeetingMultiplayerOtherUserSettingsAllowPermissionRequestChangeEvent);
+            EventBus.StopListeningEvent<VRMeetingMultiplayerUpdateMeetingRoomPermanentStatusEvent>(OnVRMeetingMultiplayerUpdateMeetingRoomPermanentStatusEvent);
+            EventBus.StopListeningEvent<PDSQuerySelf3DModelNumEvent>(OnPDSQuerySelf3DModelNumEvent);
+            EventBus.StopListeningEvent<LowMemoryStatusEvent>(OnLowMemoryStatus);
+            EventBus.StopListeningEvent<Get3DModelDataStartEvent>(OnGet3DModelDataStart);
+            EventBus.StopListeningEvent<Get3DModelDataEndEvent>(OnGet3DModelDataEnd);
+            EventBus.StopListeningEvent<WebRequestEncounterErrorEvent>(OnWebRequestEncounterErrorEvent);
+            EventBus.StopListeningEvent<WebRequestCheckWebRequestSuccessEvent>(OnWebRequestCheckWebRequestSuccessEvent);
+            EventBus.StopListeningEvent<PDSMakeSelfPublishModelIsRoomCreatorEvent>(OnPDSMakeSelfPublishModelIsRoomCreatorEvent);
+            EventBus.StopListeningEvent<PDSMakeModelIsRoomCreatorEvent>(OnPDSMakeModelIsRoomCreatorEvent);
+            EventBus.StopListeningEvent<VRMeetingMultiplayer3DModelSetLockEvent>(OnVRMeetingMultiplayer3DModelSetLockEvent);
+            EventBus.StopListeningEvent<VRMeetingMultiplayer3DModelSetAutoRotateEvent>(OnVRMeetingMultiplayer3DModelSetAutoRotateEvent);
+            EventBus.StopListeningEvent<VRMeetingMultiplayerHostControlBeAssignedCoHostEvent>(OnVRMeetingMultiplayerHostControlBeAssignedCoHostEvent);
+            EventBus.StopListeningEvent<VRMeetingMultiplayerHostControlBeUnAssignedCoHostEvent>(OnVRMeetingMultiplayerHostControlBeUnAssignedCoHostEvent);
+            EventBus.StopListeningEvent<RetrieveSharedModelPlacedInfosEvent>(OnRetrievePlacedSharedModelsEvent);
+            EventBus.StopListeningEvent<RemovePlacedSharedModelEvent>(OnRemovePlacedSharedModelEvent);
+            EventBus.StopListeningEvent<TelemetryRetrieveSharedModelNumberEvent>(OnTelemetryRetrieveSharedModelNumberEvent);
+            EventBus.StopListeningEvent<PDSSettingsChangedEvent>(OnVisualQualityLevelSettingsChanged);
+            EventBus.StopListeningEvent<VRMeetingMultiplayer3DModelSetInitScaleEvent>(OnVRMeetingMultiplayer3DModelSetInitScaleEvent);
+            EventBus.StopListeningEvent<GetModelMemoryUsageListEvent>(OnGetModelMemoryUsageListEvent);
+            EventBus.StopListeningEvent<VRMeetingMultiplayerChangeRoomDisplayGroupEvent>(OnRoomDisplayGroupChanged);
+            EventBus.StopListeningEvent<VRMeetingMultiplayerChange3DModelDisplayGroupEvent>(On3DModelDisplayGroupChanged);
+            EventBus.StopListeningEvent<AskCloseAll3DModelsEvent>(OnAskCloseAll3DModelsEvent);
+            EventBus.StopListeningEvent<VRMeeting.Events.Settings.SetPolygonStreamingBudgetEvent>(OnSetPolygonStreamingBudgetEvent);
+            EventBus.StopListeningEvent<VRMeeting.Events.Settings.SetPolygonStreamingBudgetByQualitySettingsEvent>(OnSetPolygonStreamingBudgetByQualitySettingsEvent);
+            EventBus.StopListeningEvent<VRMeeting.Events.Settings.RetrievePolygonStreamingBudgetEvent>(OnRetrievePolygonStreamingBudgetEvent);
+            this.requestControlHandler.StopListeningEvents();
+        }
+
+        #region Shared models
+
+        /// <summary> The device that woke last. </summary>
+        public static ModelViewingDevice instance;
+
+        /// <summary> Set while the host locks sharing: no model can be opened then. </summary>
+        private static bool isHostLockedShare;
+
+        /// <summary>
+        /// A stored polygon-streaming budget applies only within these bounds: the low and high
+        /// quality budgets.
+        /// </summary>
+        public const int POLYGON_STREAMING_LOWEST_BUDGET = lowQuality, POLYGON_STREAMING_HIGHEST_BUDGET = highQuality;
+
+        const string permanentRoomType = "Permanent", temporaryRoomType = "Temporary";
+        const float autoRotateDegreesPerSecond = 30f;
+
+        private ModelPooling modelPooling = new ModelPooling();
+        /// <summary> The models of the room (each has its room id), loaded or on their way. </summary>
+        private List<SharedModel> sharedModels = new List<SharedModel>();
+        /// <summary> This player's opened files until the room has taken them. </summary>
+        private List<SharedModel> openingModels = new List<SharedModel>();
+        private int currentDisplayGroup;
+        private bool isCoHost;
+        /// <summary> Set by a low memory status: from then on each model asks the user before it loads. </summary>
+        private bool isLowMemory;
+
+        /// <summary>
+        /// The way of a model from its file to the scene. A model another player shared waits for
+        /// the user to confirm its download; after a low memory status every model waits for the
+        /// user to confirm its load.
+        /// </summary>
+        public enum SharedModelState
+        {
+            WaitForUserConfirmDownload,
+            WaitForDownload,
+            Downloading,
+            WaitForUserConfirmLoad,
+            WaitForLoad,
+            Loading,
+            Loaded,
+            Closed
+        }
+
+        /// <summary>
+        /// A model of the room: its entry in the room's list (metadata), its state and, once
+        /// loaded, its GameObject (Model, a child of the device).
+        /// </summary>
+        public class SharedModel
+        {
+            public ContentRoomModelData metadata;
+            public SharedModelState state;
+            public GameObject Model;
+            public string localFilePath;
+            public bool isAskedToConfirm;
+            public bool isLocked;
+            public float initScale = 1f;
+            private Coroutine autoRotateCoroutine;
+            private readonly ModelViewingDevice device;
+
+            public SharedModel(ModelViewingDevice inDevice, ContentRoomModelData inMetadata, SharedModelState inState)
+            {
+                device = inDevice;
+                metadata = inMetadata;
+                state = inState;
+            }
+
+            public long ID
+            {
+                get { return metadata.id; }
+            }
+
+            /// <summary> Takes the model out of the scene; its root goes back to the pool. </summary>
+            public void Close()
+            {
+                state = SharedModelState.Closed;
+                SetAutoRotate(false);
+                if (Model != null)
+                {
+                    device.modelPooling.Release(Model);
+                    Model = null;
+                }
+            }
+
+            /// <summary> A locked model refuses requests for its control. </summary>
+            public void SetLock(bool inIsLocked)
+            {
+                isLocked = inIsLocked;
+            }
+
+            /// <summary> While on, the model turns around its up axis. </summary>
+            public void SetAutoRotate(bool isAutoRotating)
+            {
+                if (autoRotateCoroutine != null)
+                {
+                    device.StopCoroutine(autoRotateCoroutine);
+                    autoRotateCoroutine = null;
+                }
+                if (isAutoRotating)
+                {
+                    autoRotateCoroutine = device.StartCoroutine(AutoRotate());
+                }
+            }
+
+            /// <summary> The model's scale when shown; a model not loaded yet takes it on load. </summary>
+            public void SetInitScale(float scale)
+            {
+                initScale = scale;
+                if (Model != null)
+                {
+                    Model.transform.localScale = Vector3.one * initScale;
+                }
+            }
+
+            private IEnumerator AutoRotate()
+            {
+                while (true)
+                {
+                    if (Model != null)
+                    {
+                        Model.transform.Rotate(0f, autoRotateDegreesPerSecond * Time.deltaTime, 0f);
+                    }
+                    yield return null;
+                }
+            }
+        }
+
+        public SharedModel FindSharedModel(long id)
+        {
+            return this.sharedModels.Find(m => m.ID == id);
+        }
+
+        private List<SharedModel> GetAllSharedModels()
+        {
+            return new List<SharedModel>(this.sharedModels);
+        }
+
+        private string GetLocalPlayerID()
+        {
+            var me = VRMeetingDataManager.instance.UsersData.Me;
+            return me != null ? me.Profile.Id : string.Empty;
+        }
+
+        private bool IsOwnModel(SharedModel model)
+        {
+            return model.metadata.modelControlOwner == GetLocalPlayerID();
+        }
+
+        private int GetSelfModelCount()
+        {
+            return this.sharedModels.Count(IsOwnModel);
+        }
+
+        private int GetMyOwnedModelNumber()
+        {
+            return GetSelfModelCount();
+        }
+
+        private bool isAnyModelExist()
+        {
+            return this.sharedModels.Any(m => m.Model != null);
+        }
+
+        private string[] GetModelOwners()
+        {
+            return this.sharedModels.Select(m => m.metadata.modelControlOwner).Distinct().ToArray();
+        }
+
+        private void CloseSharedModel(SharedModel model)
+        {
+            model.Close();
+            this.sharedModels.Remove(model);
+            this.openingModels.Remove(model);
+        }
+
+        private void CloseAllSharedModels()
+        {
+            Debug.Log("[ModelViewingDevice][CloseAllSharedModels] " + this.sharedModels.Count);
+            this.sharedModels.ForEach(m => m.Close());
+            this.sharedModels.Clear();
+        }
+
+        /// <summary>
+        /// Takes the model out of the room (the other players are told) and closes it: at once, or
+        /// immediately false, after waitToForceCloseWinTime. Another player's model needs the
+        /// right to remove models.
+        /// </summary>
+        private void UnShareModel(long id, bool immediately)
+        {
+            SharedModel model = FindSharedModel(id);
+            if (model == null)
+            {
+                Debug.LogError("[ModelViewingDevice][UnShareModel] sharedModel not found. modelId: " + id);
+                return;
+            }
+            if (!IsOwnModel(model) && !this.canRemoveModel)
+            {
+                Debug.LogWarning("[ModelViewingDevice][UnShareModel] no right to remove the model of " + model.metadata.modelControlOwner);
+                return;
+            }
+            Debug.Log("[ModelViewingDevice][UnShareModel] " + id + " immediately: " + immediately);
+            VRMeetingMultiplayerManager.instance.UnShare3DModel(id, () => VRMeetingMultiplayerManager.instance.SendPlay3DModelMessage(CommonComponent.NetworkTargets.OTHERS));
+            this.sharedModels.Remove(model);
+            if (immediately)
+            {
+                model.Close();
+            }
+            else
+            {
+                StartCoroutine(ForceCloseAfterWait(model));
+            }
+        }
+
+        private IEnumerator ForceCloseAfterWait(SharedModel model)
+        {
+            yield return new WaitForSeconds(waitToForceCloseWinTime);
+            model.Close();
+        }
+
+        /// <summary> Unshares all of this player's models; files still opening are dropped. </summary>
+        private void UnShareAllModels(bool immediately)
+        {
+            Debug.Log("[ModelViewingDevice][UnShareAllModels] immediately: " + immediately);
+            this.openingModels.ToList().ForEach(CloseSharedModel);
+            foreach (SharedModel model in this.sharedModels.Where(IsOwnModel).ToList())
+            {
+                UnShareModel(model.ID, immediately);
+            }
+        }
+
+        /// <summary>
+        /// In a permanent meeting room only its creator and co-hosts may remove models others
+        /// shared; in other rooms every player in the room may.
+        /// </summary>
+        private void CheckModelControlRightByMeetingType()
+        {
+            var room = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData;
+            bool isRoomCreator = room != null && CommonComponent.SocialManager.instance.IsSignInAccount(room.creator);
+            this.canRemoveModel = this.selfPlayerJoinedRoom && (this.currentRoomType != permanentRoomType || isRoomCreator || this.isCoHost);
+            Debug.Log("[ModelViewingDevice][CheckModelControlRightByMeetingType] canRemoveModel: " + this.canRemoveModel);
+        }
+
+        private void StartToSearchNoOwner3DModels(float delay)
+        {
+            if (this.searchNoOwner3DModelsCoroutine != null)
+            {
+                StopCoroutine(this.searchNoOwner3DModelsCoroutine);
+            }
+            this.searchNoOwner3DModelsCoroutine = StartCoroutine(SearchNoOwner3DModels(delay));
+        }
+
+        /// <summary>
+        /// Models whose owner is no longer in the room are taken out of the room and closed, except
+        /// those published by the room creator, which stay.
+        /// </summary>
+        private IEnumerator SearchNoOwner3DModels(float delay)
+        {
+            yield return new WaitForSeconds(delay);
+            // The online user data comes with the 3D model data, so a request in flight is awaited.
+            yield return new WaitUntil(() => !this.isGettingAndCreating3DModels);
+            List<string> onlineUserIds = VRMeetingDataManager.instance.UsersData.OnlineUserIds;
+            foreach (SharedModel model in this.sharedModels.Where(m => !m.metadata.isPublishedByRoomCreator && !onlineUserIds.Contains(m.metadata.modelControlOwner)).ToList())
+            {
+                Debug.Log("[ModelViewingDevice][SearchNoOwner3DModels] owner left, close model: " + model.ID);
+                VRMeetingMultiplayerManager.instance.UnShare3DModel(model.ID, null);
+                CloseSharedModel(model);
+            }
+            this.searchNoOwner3DModelsCoroutine = null;
+        }
+
+        private void OnGetMuntiple3DModelStatesCompleteAndClearNoOwnerModel()
+        {
+            Debug.Log("[ModelViewingDevice][OnGetMuntiple3DModelStatesCompleteAndClearNoOwnerModel]");
+            StartToSearchNoOwner3DModels(0f);
+        }
+
+        private void OnLowMemory()
+        {
+            Debug.LogWarning("[ModelViewingDevice][OnLowMemory] models now ask the user before they load");
+            this.isLowMemory = true;
+        }
+
+        #endregion
+
+        #region Open, download and load
+
+        /// <summary>
+        /// The file browser opened a model file: it is queued as this player's model, unless the
+        /// host locked sharing. Once loaded it is shared with the room.
+        /// </summary>
+        private void On3DModelFileClicked(Open3DModelFileEvent theEvent)
+        {
+            Debug.Log("[ModelViewingDevice][On3DModelFileClicked] " + theEvent.url);
+            if (isHostLockedShare)
+            {
+                Debug.LogWarning("[ModelViewingDevice][On3DModelFileClicked] the host locked sharing");
+                return;
+            }
+            var me = VRMeetingDataManager.instance.UsersData.Me;
+            ContentRoomModelData metadata = new ContentRoomModelData
+            {
+                url = theEvent.url,
+                objectName = theEvent.objectName,
+                ownerName = me != null ? me.Profile.Name : string.Empty,
+                modelControlOwner = GetLocalPlayerID(),
+                createTimeStamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
+                updateTimeStamp = theEvent.updateTimeStamp,
+                fileSize = theEvent.fileSize,
+                IsPolygonStreaming = theEvent.isPolygonStreaming,
+                displayGroup = this.currentDisplayGroup
+            };
+            this.openingModels.Add(new SharedModel(this, metadata, SharedModelState.WaitForDownload));
+        }
+
+        /// <summary> A model of the room not held here yet is queued; another player's model waits for the user's confirmation. </summary>
+        private void OnVRMeetingMultiplayerPlayNew3DModelEvent(VRMeetingMultiplayerPlayNew3DModelEvent theEvent)
+        {
+            if (FindSharedModel(theEvent.modelData.id) != null)
+            {
+                return;
+            }
+            Debug.Log("[ModelViewingDevice][OnVRMeetingMultiplayerPlayNew3DModelEvent] " + theEvent.modelData.id + " " + theEvent.modelData.objectName);
+            SharedModel model = new SharedModel(this, theEvent.modelData, SharedModelState.WaitForDownload);
+            if (!IsOwnModel(model))
+            {
+                model.state = SharedModelState.WaitForUserConfirmDownload;
+            }
+            this.sharedModels.Add(model);
+        }
+
+        private List<SharedModel> GetModelsInState(SharedModelState state)
+        {
+            return this.sharedModels.Concat(this.openingModels).Where(m => m.state == state).ToList();
+        }
+
+        private void UpdateWaitForUserConfirmDownload()
+        {
+            AskUserToConfirm(SharedModelState.WaitForUserConfirmDownload, SharedModelState.WaitForDownload);
+        }
+
+        private void UpdateWaitForUserConfirmLoad()
+        {
+            AskUserToConfirm(SharedModelState.WaitForUserConfirmLoad, SharedModelState.WaitForLoad);
+        }
+
+        /// <summary>
+        /// Asks the user once about each model waiting in waitState: yes moves it on to nextState,
+        /// no closes it.
+        /// </summary>
+        private void AskUserToConfirm(SharedModelState waitState, SharedModelState nextState)
+        {
+            foreach (SharedModel model in GetModelsInState(waitState).Where(m => !m.isAskedToConfirm))
+            {
+                model.isAskedToConfirm = true;
+                EventBus.TriggerEvent(new Ask3DModelConfirmEvent(model, waitState == SharedModelState.WaitForUserConfirmDownload, isConfirmed =>
+                {
+                    Debug.Log("[ModelViewingDevice][AskUserToConfirm] " + model.metadata.objectName + " " + waitState + ": " + isConfirmed);
+                    if (model.state != waitState)
+                    {
+                        return;
+                    }
+                    model.isAskedToConfirm = false;
+                    if (isConfirmed)
+                    {
+                        model.state = nextState;
+                    }
+                    else
+                    {
+                        CloseSharedModel(model);
+                    }
+                }));
+            }
+        }
+
+        /// <summary> Starts the downloads of waiting models, at most MaxDownloadFilesAtSameTime at once. </summary>
+        private void UpdateWaitForDownload()
+        {
+            int freeDownloads = MaxDownloadFilesAtSameTime - GetModelsInState(SharedModelState.Downloading).Count;
+            foreach (SharedModel model in GetModelsInState(SharedModelState.WaitForDownload).Take(freeDownloads))
+            {
+                model.state = SharedModelState.Downloading;
+                StartCoroutine(DownloadThroughHardDiskCache(model));
+            }
+        }
+
+        /// <summary>
+        /// Gets the model's file into the hard-disk cache (this player's models in its folder,
+        /// others' in its temp folder). A cached file whose .metadata still records the same url,
+        /// size and update time is used as it is; else the file is downloaded and its .metadata
+        /// written.
+        /// </summary>
+        private IEnumerator DownloadThroughHardDiskCache(SharedModel model)
+        {
+            string folder = GetHardDiskCacheFolder(IsOwnModel(model));
+            Directory.CreateDirectory(folder);
+            string path = Path.Combine(folder, GetHardDiskCacheFileName(model.metadata.url));
+            string metaData = model.metadata.url + "\n" + model.metadata.fileSize + "\n" + model.metadata.updateTimeStamp;
+            if (File.Exists(path) && File.Exists(path + metaDataFileExtension) && File.ReadAllText(path + metaDataFileExtension) == metaData)
+            {
+                Debug.Log("[ModelViewingDevice][DownloadThroughHardDiskCache] cached: " + path);
+            }
+            else
+            {
+                Debug.Log("[ModelViewingDevice][DownloadThroughHardDiskCache] download: " + model.metadata.url);
+                UnityWebRequest request = UnityWebRequest.Get(model.metadata.url);
+                yield return request.SendWebRequest();
+                if (request.result != UnityWebRequest.Result.Success)
+                {
+                    Debug.LogError("[ModelViewingDevice][DownloadThroughHardDiskCache] " + model.metadata.url + ": " + request.error);
+                    CloseSharedModel(model);
+                    yield break;
+                }
+                // Written aside and moved in, so a load reading the same cached file never sees it half written.
+                File.WriteAllBytes(path + ".download", request.downloadHandler.data);
+                File.Move(path + ".download", path, true);
+                File.WriteAllText(path + metaDataFileExtension, metaData);
+            }
+            if (model.state == SharedModelState.Downloading)
+            {
+                model.localFilePath = path;
+                model.state = this.isLowMemory ? SharedModelState.WaitForUserConfirmLoad : SharedModelState.WaitForLoad;
+            }
+        }
+
+        private static string GetHardDiskCacheFolder(bool isOwnModel)
+        {
+            string folder = Path.Combine(Application.persistentDataPath, hardDiskCacheLocalFolderName);
+            return isOwnModel ? folder : Path.Combine(folder, nonOwnerModelLocalFolderName);
+        }
+
+        private static string GetHardDiskCacheFileName(string url)
+        {
+            using (MD5 md5 = MD5.Create())
+            {
+                return BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(url))).Replace("-", "") + Path.GetExtension(new Uri(url).AbsolutePath);
+            }
+        }
+
+        private void DeleteOutDatedFileFromHardDiskCache()
+        {
+            DeleteOutDatedFiles(GetHardDiskCacheFolder(true));
+        }
+
+        private void DeleteOutDatedTempMetaDataAndFile()
+        {
+            DeleteOutDatedFiles(GetHardDiskCacheFolder(false));
+        }
+
+        /// <summary> Deletes the folder's cached files written more than hardDiskCacheExpiryDay days ago, with their .metadata. </summary>
+        private static void DeleteOutDatedFiles(string folder)
+        {
+            if (!Directory.Exists(folder))
+            {
+                return;
+            }
+            foreach (string path in Directory.GetFiles(folder).Where(p => Path.GetExtension(p) != metaDataFileExtension))
+            {
+                if ((DateTime.UtcNow - File.GetLastWriteTimeUtc(path)).TotalDays > hardDiskCacheExpiryDay)
+                {
+                    Debug.Log("[ModelViewingDevice][DeleteOutDatedFiles] " + path);
+                    File.Delete(path);
+                    File.Delete(path + metaDataFileExtension);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Loads the downloaded models under this device: a polygon-streaming model streams through
+        /// the device's StreamController, another model loads through TriLib.
+        /// </summary>
+        private void UpdateWaitForLoad()
+        {
+            foreach (SharedModel model in GetModelsInState(SharedModelState.WaitForLoad))
+            {
+                model.state = SharedModelState.Loading;
+                GameObject root = this.modelPooling.Get(model.metadata.objectName, transform);
+                if (model.metadata.IsPolygonStreaming)
+                {
+                    StreamingModel streamingModel = Instantiate(VRMeetingPrefabManager.instance.CommonPrefab.TBDPrefabsCategory.streamModelPrefab, root.transform).GetComponent<StreamingModel>();
+                    streamingModel.streamController = this.streamController;
+                    streamingModel.sourceUrl = new Uri(model.localFilePath).AbsoluteUri;
+                    streamingModel.SetLoadedCallback(() => OnModelLoaded(model, root));
+                    streamingModel.SetLoadFailedCallback(e => OnModelLoadFailed(model, root, e));
+                }
+                else
+                {
+                    AssetLoaderOptions options = AssetLoader.CreateDefaultLoaderOptions();
+                    options.MaterialMappers = new TriLibCore.Mappers.MaterialMapper[] { this.materialMapper };
+                    AssetLoader.LoadModelFromFile(model.localFilePath, context => OnModelLoaded(model, root), error => OnModelLoadFailed(model, root, error.GetInnerException()), root, options);
+                }
+            }
+        }
+
+        private void OnModelLoaded(SharedModel model, GameObject root)
+        {
+            if (this.isDestroy)
+            {
+                return;
+            }
+            if (model.state != SharedModelState.Loading)
+            {
+                this.modelPooling.Release(root);
+                return;
+            }
+            Debug.Log("[ModelViewingDevice][OnModelLoaded] " + model.metadata.objectName);
+            model.Model = root;
+            model.state = SharedModelState.Loaded;
+            model.SetInitScale(model.initScale);
+            ModelMemoryUsageEstimator estimator = root.GetComponent<ModelMemoryUsageEstimator>();
+            if (estimator == null)
+            {
+                estimator = root.AddComponent<ModelMemoryUsageEstimator>();
+            }
+            estimator.EstimateMemoryUsage(model.metadata.objectName, model.metadata.ownerName, model.metadata.textureAccumulatedSize, model.metadata.IsPolygonStreaming);
+            ApplyDisplayGroup(model);
+            if (this.openingModels.Contains(model))
+            {
+                ShareModel(model);
+            }
+        }
+
+        private void OnModelLoadFailed(SharedModel model, GameObject root, Exception e)
+        {
+            Debug.LogError("[ModelViewingDevice][OnModelLoadFailed] " + model.metadata.objectName + ": " + e.Message);
+            if (!this.isDestroy)
+            {
+                this.modelPooling.Release(root);
+                CloseSharedModel(model);
+            }
+        }
+
+        /// <summary> Adds this player's loaded model to the room's list, then tells the other players. </summary>
+        private void ShareModel(SharedModel model)
+        {
+            if (!VRMeetingMultiplayerManager.instance.IsInRoom())
+            {
+                Debug.Log("[ModelViewingDevice][ShareModel] not in a room, the model stays local: " + model.metadata.objectName);
+                return;
+            }
+            VRMeetingMultiplayerManager.instance.Share3DModel(model.metadata, sharedData =>
+            {
+                Debug.Log("[ModelViewingDevice][ShareModel] " + sharedData.objectName + " shared as " + sharedData.id);
+                model.metadata = sharedData;
+                this.openingModels.Remove(model);
+                this.sharedModels.Add(model);
+                VRMeetingMultiplayerManager.instance.SendPlay3DModelMessage(CommonComponent.NetworkTargets.OTHERS);
+            });
+        }
+
+        private void ApplyDisplayGroup(SharedModel model)
+        {
+            if (model.Model != null)
+            {
+                model.Model.SetActive(model.metadata.displayGroup == this.currentDisplayGroup);
+            }
+        }
+
+        #endregion
+
+        #region Room events
+
+        private void OnPlayerJoinedRoomEvent(PlayerJoinedRoomEvent theEvent)
+        {
+            Debug.Log("[ModelViewingDevice][OnPlayerJoinedRoomEvent]");
+            this.selfPlayerJoinedRoom = true;
+            CheckModelControlRightByMeetingType();
+            VRMeetingMultiplayerManager.instance.GetCurrent3DModelState("[OnPlayerJoinedRoomEvent]", OnGetMuntiple3DModelStatesCompleteAndClearNoOwnerModel);
+        }
+
+        private void OnPlayerReJoinedRoomEvent(PlayerReJoinedRoomEvent theEvent)
+        {
+            Debug.Log("[ModelViewingDevice][OnPlayerReJoinedRoomEvent]");
+            this.selfPlayerJoinedRoom = true;
+            VRMeetingMultiplayerManager.instance.GetCurrent3DModelState("[OnPlayerReJoinedRoomEvent]", OnGetMuntiple3DModelStatesCompleteAndClearNoOwnerModel);
+        }
+
+        private void OnPlayerLeftRoomEvent(PlayerLeftRoomEvent theEvent)
+        {
+            Debug.Log("[ModelViewingDevice][OnPlayerLeftRoomEvent]");
+            this.selfPlayerJoinedRoom = false;
+            CloseAllSharedModels();
+        }
+
+        private void OnOtherPlayerJoinedRoom(OtherPlayerJoinedRoomEvent theEvent)
+        {
+            Debug.Log("[ModelViewingDevice][OnOtherPlayerJoinedRoom] " + theEvent.userId);
+            VRMeetingDataManager.instance.UsersData.OnlineUserIds.Add(theEvent.userId);
+        }
+
+        /// <summary> The models of a player who left are closed after a short wait. </summary>
+        private void OnOtherPlayerLeftRoom(OtherPlayerLeftRoomEvent theEvent)
+        {
+            Debug.Log("[ModelViewingDevice][OnOtherPlayerLeftRoom] " + theEvent.userId);
+            VRMeetingDataManager.instance.UsersData.OnlineUserIds.Remove(theEvent.userId);
+            StartToSearchNoOwner3DModels(0.5f);
+        }
+
+        private void OnVRMeetingMultiplayerAskToRefresh3DModelDataEvent(VRMeetingMultiplayerAskToRefresh3DModelDataEvent theEvent)
+        {
+            VRMeetingMultiplayerManager.instance.GetCurrent3DModelState("[OnVRMeetingMultiplayerAskToRefresh3DModelDataEvent]", null);
+        }
+
+        private void OnPlay3DModel(VRMeetingMultiplayerPlay3DModelEvent theEvent)
+        {
+            VRMeetingMultiplayerManager.instance.GetCurrent3DModelState("[OnPlay3DModel]", null);
+        }
+
+        private void OnBeingRequestedToCloseModel(VRMeetingMultiplayerClose3DModelEvent theEvent)
+        {
+            SharedModel model = FindSharedModel(theEvent.modelId);
+            if (model == null)
+            {
+                Debug.LogError("[ModelViewingDevice][OnBeingRequestedToCloseModel] sharedModel not found. modelId: " + theEvent.modelId);
+                return;
+            }
+            CloseSharedModel(model);
+        }
+
+        private void OnAskCloseAll3DModelsEvent(AskCloseAll3DModelsEvent theEvent)
+        {
+            CloseAllSharedModels();
+        }
+
+        private void OnGet3DModelDataStart(Get3DModelDataStartEvent theEvent)
+        {
+            this.isGettingAndCreating3DModels = true;
+        }
+
+        private void OnGet3DModelDataEnd(Get3DModelDataEndEvent theEvent)
+        {
+            this.isGettingAndCreating3DModels = false;
+        }
+
+        private void OnRoomDisplayGroupChanged(VRMeetingMultiplayerChangeRoomDisplayGroupEvent theEvent)
+        {
+            Debug.Log("[ModelViewingDevice][OnRoomDisplayGroupChanged] " + theEvent.displayGroup);
+            this.currentDisplayGroup = theEvent.displayGroup;
+            this.sharedModels.ForEach(ApplyDisplayGroup);
+        }
+
+        private void On3DModelDisplayGroupChanged(VRMeetingMultiplayerChange3DModelDisplayGroupEvent theEvent)
+        {
+            SharedModel model = FindSharedModel(theEvent.modelId);
+            if (model == null)
+            {
+                Debug.LogError("[ModelViewingDevice][On3DModelDisplayGroupChanged] sharedModel not found. modelId: " + theEvent.modelId);
+                return;
+            }
+            model.metadata.displayGroup = theEvent.displayGroup;
+            ApplyDisplayGroup(model);
+        }
+
+        private void OnVRMeetingMultiplayerUpdateMeetingRoomPermanentStatusEvent(VRMeetingMultiplayerUpdateMeetingRoomPermanentStatusEvent theEvent)
+        {
+            this.currentRoomType = theEvent.isPermanent ? permanentRoomType : temporaryRoomType;
+            CheckModelControlRightByMeetingType();
+        }
+
+        private void OnVRMeetingMultiplayerHostControlBeAssignedCoHostEvent(VRMeetingMultiplayerHostControlBeAssignedCoHostEvent theEvent)
+        {
+            this.isCoHost = true;
+            CheckModelControlRightByMeetingType();
+        }
+
+        private void OnVRMeetingMultiplayerHostControlBeUnAssignedCoHostEvent(VRMeetingMultiplayerHostControlBeUnAssignedCoHostEvent theEvent)
+        {
+            this.isCoHost = false;
+            CheckModelControlRightByMeetingType();
+        }
+
+        private void OnPDSSettingsChangedEvent(PDSSettingsChangedEvent theEvent)
+        {
+            if (VRMeeting.Settings.SettingsItemId.AllowPermissionRequest == theEvent.settingItemId)
+            {
+                this.modelControlHelper.SetAllowPermissionRequest(GetLocalPlayerID(), (bool)theEvent.newSettingValue);
+            }
+        }
+
+        private void OnVRMeetingMultiplayerOtherUserSettingsAllowPermissionRequestChangeEvent(VRMeetingMultiplayerOtherUserSettingsAllowPermissionRequestChangeEvent theEvent)
+        {
+            this.modelControlHelper.SetAllowPermissionRequest(theEvent.userId, theEvent.isAllowPermissionRequest);
+        }
+
+        #endregion
+
+        #region Tools
+
+        private static void SetHandFlag(CommonComponent.Hand hand, bool value, ref bool isLeft, ref bool isRight)
+        {
+            if (CommonComponent.Hand.LEFT == hand)
+            {
+                isLeft = value;
+            }
+            else if (CommonComponent.Hand.RIGHT == hand)
+            {
+                isRight = value;
+            }
+        }
+
+        private void OnSyncMenuIsOpenedEvent(PDSSyncMenuIsOpenedEvent theEvent)
+        {
+            this.isSyncMenuEnabled = true;
+        }
+
+        private void OnSyncMenuIsClosedEvent(PDSSyncMenuIsClosedEvent theEvent)
+        {
+            this.isSyncMenuEnabled = false;
+        }
+
+        private void OnDraw3DDeviceEnabledOrDisabled(PDSDraw3DDeviceEnableEvent theEvent)
+        {
+            SetHandFlag(theEvent.handId, theEvent.isEnable, ref this.isLeftDrawingPenEnabled, ref this.isRightDrawingPenEnabled);
+        }
+
+        private void OnCreateSelfLaserPenEvent(CreateSelfLaserPenEvent theEvent)
+        {
+            SetHandFlag(theEvent.handId, true, ref this.isLeftLaserPenEnabled, ref this.isRightLaserPenEnabled);
+        }
+
+        private void OnDestroySelfLaserPenEvent(DestroySelfLaserPenEvent theEvent)
+        {
+            SetHandFlag(theEvent.handId, false, ref this.isLeftLaserPenEnabled, ref this.isRightLaserPenEnabled);
+        }
+
+        private void OnEmojiEnabled(EnableSelfEmojiEvent theEvent)
+        {
+            SetHandFlag(theEvent.handId, theEvent.isEnable, ref this.isLeftEmojiEnabled, ref this.isRightEmojiEnabled);
+        }
+
+        private void OnCreateAnnotationToolEvent(PDSCreateAnnotationToolEvent theEvent)
+        {
+            SetHandFlag(theEvent.handId, theEvent.isCreate, ref this.isLeftStickyNoteEnabled, ref this.isRightStickyNoteEnabled);
+        }
+
+        private void OnCreateScreenCaptureTool(CreateScreenCaptureToolEvent theEvent)
+        {
+            SetHandFlag(theEvent.handId, true, ref this.isLeftScreenCapturerEnabled, ref this.isRightScreenCapturerEnabled);
+        }
+
+        private void OnDestroyScreenCaptureTool(DestroyScreenCaptureToolEvent theEvent)
+        {
+            SetHandFlag(theEvent.handId, false, ref this.isLeftScreenCapturerEnabled, ref this.isRightScreenCapturerEnabled);
+        }
+
+        #endregion
     }
 }

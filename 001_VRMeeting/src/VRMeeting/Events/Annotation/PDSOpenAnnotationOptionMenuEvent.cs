@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.Annotation
+{
+    public class PDSOpenAnnotationOptionMenuEvent
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.Memory
+{
+    public class LowMemoryStatusEvent
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.ModelInteraction
+{
+    public class PDSMakeSelfPublishModelIsRoomCreatorCompleteEvent
+    {
+
+    }
+}

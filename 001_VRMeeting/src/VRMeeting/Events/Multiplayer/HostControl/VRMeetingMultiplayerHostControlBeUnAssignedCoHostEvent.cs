@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.Multiplayer.HostControl
+{
+    public class VRMeetingMultiplayerHostControlBeUnAssignedCoHostEvent
+    {
+
+    }
+}

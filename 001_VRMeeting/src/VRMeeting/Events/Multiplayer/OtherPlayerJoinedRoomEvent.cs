@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.Multiplayer
+{
+    public class OtherPlayerJoinedRoomEvent
+    {
+        public readonly string userId;
+
+        public OtherPlayerJoinedRoomEvent( string inUserId )
+        {
+            userId = inUserId;
+        }
+    }
+}

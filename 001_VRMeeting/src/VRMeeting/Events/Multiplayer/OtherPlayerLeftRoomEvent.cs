@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.Multiplayer
+{
+    public class OtherPlayerLeftRoomEvent
+    {
+        public readonly string userId;
+
+        public OtherPlayerLeftRoomEvent( string inUserId )
+        {
+            userId = inUserId;
+        }
+    }
+}

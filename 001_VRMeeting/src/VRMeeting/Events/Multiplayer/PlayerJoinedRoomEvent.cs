@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.Multiplayer
+{
+    public class PlayerJoinedRoomEvent
+    {
+
+    }
+}

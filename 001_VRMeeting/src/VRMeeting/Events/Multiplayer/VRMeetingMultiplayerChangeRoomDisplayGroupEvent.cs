@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.Multiplayer
+{
+    public class VRMeetingMultiplayerChangeRoomDisplayGroupEvent
+    {
+        public readonly int displayGroup;
+
+        public VRMeetingMultiplayerChangeRoomDisplayGroupEvent( int inDisplayGroup )
+        {
+            displayGroup = inDisplayGroup;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.PDS.UI
+{
+    public class PDSQuerySelf3DModelNumEvent
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.Settings
+{
+    public class RetrievePolygonStreamingBudgetEvent
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.SyncMenu
+{
+    public class PDSSyncMenuIsOpenedEvent
+    {
+
+    }
+}

@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.UI
+{
+    public class CloseModelCommandEvent
+    {
+        public readonly bool immediately;
+
+        public CloseModelCommandEvent( bool inImmediately )
+        {
+            immediately = inImmediately;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.WebRequest
+{
+    public class WebRequestEncounterErrorEvent
+    {
+        public readonly string error;
+
+        public WebRequestEncounterErrorEvent( string inError )
+        {
+            error = inError;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.RecordMemory
+{
+    public class GetModelMemoryUsageListEvent
+    {
+
+    }
+}

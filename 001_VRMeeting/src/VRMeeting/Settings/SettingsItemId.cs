@@ -1,0 +1,8 @@
+namespace VRMeeting.Settings
+{
+    public enum SettingsItemId
+    {
+        VisualQuality,
+        AllowPermissionRequest
+    }
+}

@@ -1,0 +1,12 @@
+namespace VRMeeting.Users
+{
+    public class UserData
+    {
+        public readonly UserProfile Profile;
+
+        public UserData( UserProfile inProfile )
+        {
+            Profile = inProfile;
+        }
+    }
+}
