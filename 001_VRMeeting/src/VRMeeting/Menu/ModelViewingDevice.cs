@@ -877,9 +877,9 @@ namespace VRMeeting.Menu
         }
 
         /// <summary>
-        /// Takes the model out of the room (the other players are told) and closes it: at once, or
-        /// immediately false, after waitToForceCloseWinTime. Another player's model needs the
-        /// right to remove models.
+        /// Takes the model out of the room (the other players are told) and closes it, at once when
+        /// immediately, else after waitToForceCloseWinTime. Another player's model needs the right
+        /// to remove models.
         /// </summary>
         private void UnShareModel(long id, bool immediately)
         {

@@ -8,7 +8,6 @@ namespace VRMeeting.Session
     [Serializable]
     public class FileRoomData
     {
-        public string roomId;
         public string token;
         public string creator;
         public string customScene;

@@ -30,7 +30,6 @@ namespace VRMeeting.Session
                 return;
             }
             string error = response.Content ?? response.ErrorMessage;
-            Debug.LogError("[VrMeetingWebServiceHelper][ForceUpdateIsPublishByRoomCreatorRequest] " + error);
             onError?.Invoke(error);
             if (isNotifyWebRequestStatus)
             {
