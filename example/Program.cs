@@ -23,6 +23,7 @@ public static partial class Program
         SetupWebView();
         Engine.Step();
         SetupStreaming(args);
+        SetupModels();
         string line;
         while ((line = Console.ReadLine()) != null)
         {
