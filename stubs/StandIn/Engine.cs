@@ -39,6 +39,12 @@ namespace StandIn
         /// <summary>The folder Application.persistentDataPath names; set by the host.</summary>
         public static string PersistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "StandIn", "PersistentData");
 
+        /// <summary>The name of the active scene (SceneManager.GetActiveScene); set by the host.</summary>
+        public static string ActiveSceneName { get; set; } = "";
+
+        /// <summary>The URLs the app asked the system to open (Application.OpenURL), in order.</summary>
+        public static List<string> OpenedUrls { get; } = new List<string>();
+
         /// <summary>The content roots (product folders holding Resources/ and ProjectSettings/).</summary>
         public static IReadOnlyList<string> ContentRoots { get; private set; } = Array.Empty<string>();
 
@@ -67,6 +73,8 @@ namespace StandIn
             Time.time = 0;
             Time.deltaTime = FrameTime;
             Platform = RuntimePlatform.WindowsPlayer;
+            ActiveSceneName = "";
+            OpenedUrls.Clear();
             ContentRoots = contentRoots.Select(Path.GetFullPath).ToArray();
             AssetLoader.Reset();
             PlayerPrefs.Clear();

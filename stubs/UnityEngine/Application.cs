@@ -12,6 +12,13 @@ namespace UnityEngine
         public static string persistentDataPath => StandIn.Engine.PersistentDataPath;
 
         public static string dataPath => System.IO.Path.Combine(StandIn.Engine.ContentRoots[0], "Assets");
+
+        /// <summary>Hands the URL to the system (the host records it in StandIn.Engine.OpenedUrls).</summary>
+        public static void OpenURL(string url)
+        {
+            Debug.Log("[Application][OpenURL] " + url);
+            StandIn.Engine.OpenedUrls.Add(url);
+        }
     }
 
     public enum RuntimePlatform

@@ -20,5 +20,10 @@ namespace UnityEngine
         private float m_Length = 0f;
 
         public float length => m_Length;
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name, m_Length = (float)lengthSamples / frequency };
+        }
     }
 }

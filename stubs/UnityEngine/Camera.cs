@@ -16,6 +16,8 @@ namespace UnityEngine
 
         public float farClipPlane { get; set; } = 1000f;
 
+        public bool allowMSAA { get; set; } = true;
+
         /// <summary>The ray from the camera through a viewport point ((0,0) bottom left, (1,1) top right).</summary>
         public Ray ViewportPointToRay(Vector3 position)
         {

@@ -50,7 +50,9 @@ namespace UnityEngine
     {
         public Vector3 size { get; set; } = Vector3.one;
 
-        protected override Bounds LocalBounds => new Bounds(Vector3.zero, size);
+        public Vector3 center { get; set; }
+
+        protected override Bounds LocalBounds => new Bounds(center, size);
     }
 
     public class MeshCollider : Collider

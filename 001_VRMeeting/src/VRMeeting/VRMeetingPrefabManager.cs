@@ -19,11 +19,25 @@ namespace VRMeeting
         {
             public GameObject streamControllerPrefab;
             public GameObject streamModelPrefab;
+            public GameObject gaussianModelPrefab;
+        }
+
+        [Serializable]
+        public class InMeetingPrefabs
+        {
+            public ViverseRelatedPrefabs ViverserelatedPrefabsCategory;
+        }
+
+        [Serializable]
+        public class ViverseRelatedPrefabs
+        {
+            public GameObject viverseDecoWallTemplate;
         }
 
         public static VRMeetingPrefabManager instance;
 
         public CommonPrefabs CommonPrefab;
+        public InMeetingPrefabs InMeetingPrefab;
 
         private void Awake()
         {

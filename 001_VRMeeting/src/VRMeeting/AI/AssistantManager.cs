@@ -4,6 +4,7 @@ using System.Threading;
 using CommonComponent;
 using RestSharp;
 using UnityEngine;
+using VRMeeting.Assistant;
 using VRMeeting.UI.Event;
 
 namespace VRMeeting.AI
@@ -15,6 +16,14 @@ namespace VRMeeting.AI
     /// </summary>
     public class AssistantManager : MonoBehaviour
     {
+        /// <summary>
+        /// The look of the assistant NPC a custom scene asks for.
+        /// </summary>
+        public enum NpcCharacterType
+        {
+            ViversePod
+        }
+
         [Serializable]
         private class AiChatMessage
         {
@@ -93,6 +102,17 @@ namespace VRMeeting.AI
                 downloadingDataCts.Cancel();
                 downloadingDataCts = null;
             }
+        }
+
+        /// <summary>
+        /// A custom scene's assistant spot: the guide NPC stands at its position, turned to its rotation.
+        /// </summary>
+        public void SetCustomSceneDataByVisualScripting(AssistantNpcSettings inSettings)
+        {
+            Debug.Log("[AssistantManager][SetCustomSceneDataByVisualScripting] npc : " + inSettings.NpcId + ", type : " + inSettings.NpcCharacterType.ToString());
+            Transform tempNpcTransform = assistantUIController.GetGuideNpcAvatarTransform();
+            tempNpcTransform.position = inSettings.GuidePosition;
+            tempNpcTransform.eulerAngles = inSettings.GuideRotation;
         }
 
         private List<AiChatMessage> GetAiSolutionHistory(string inSolutionName)

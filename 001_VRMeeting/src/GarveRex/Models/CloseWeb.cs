@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+namespace GarveRex.Models
+{
+    [Serializable]
+    public class CloseWeb : InteractReaction
+    {
+        public GameObject webObject;
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+namespace GarveRex.Models
+{
+    [Serializable]
+    public class HideObject : InteractReaction
+    {
+        public GameObject theObject;
+    }
+}
