@@ -24,6 +24,7 @@ public static partial class Program
         Engine.Step();
         SetupStreaming(args);
         SetupModels();
+        SetupCustomScene();
         string line;
         while ((line = Console.ReadLine()) != null)
         {

@@ -19,6 +19,7 @@ using VRMeeting.Events.AvatarEvents;
 using VRMeeting.Events.UI;
 using VRMeeting.Interact;
 using VRMeeting.Minimap;
+using VRMeeting.NoneVR.UICanvas;
 using VRMeeting.PDSBigScreen;
 using VRMeeting.RoomSubregion;
 using VRMeeting.Table.FixedChair;
@@ -431,8 +432,10 @@ public class CustomSceneTests
     }
 
     [Fact]
-    public void GaussianSplatModel_OnWindows_GetsARendererFromTheMarkerData_AndTurnsOffMsaa()
+    public void GaussianSplatModel_OnWindows_GetsARendererFromTheMarkerData_AndTurnsOffMsaaOnceACameraExists()
     {
+        VRSystem.instance.IsNonVRMode = true;
+        var menu = Object.Instantiate(Resources.Load<GameObject>("UI/VRMeeting2DMenu"));
         var marker = SplatMarker();
         var renderer = room.GetComponentInChildren<GaussianSplatRenderer>();
         Assert.Equal(room.transform, renderer.transform.parent);
@@ -440,7 +443,13 @@ public class CustomSceneTests
         Assert.Equal((2, 0.5f, 0.8f, 1, true, 3), (renderer.m_RenderOrder, renderer.m_SplatScale, renderer.m_OpacityScale, renderer.m_SHOrder, renderer.m_SHOnly, renderer.m_SortNthFrame));
         Assert.NotNull(renderer.m_Asset);
         Assert.True(marker == null);
-        Assert.False(VRSystem.instance.HmdManager.CameraEyeObj.GetComponent<Camera>().allowMSAA);
+
+        Engine.Step(3);
+        var viewCamera = Object.Instantiate(Resources.Load<GameObject>("NoneVR/OnlineRoomStateCanvas"), menu.transform).GetComponent<OnlineRoomStateCanvasController>().ViewCamera;
+        Assert.True(viewCamera.allowMSAA);
+        Engine.Step();
+        Assert.False(viewCamera.allowMSAA);
+        Assert.False(menu.GetComponentInChildren<DesktopViewer2DMenuController>().UICamera.allowMSAA);
     }
 
     [Fact]
