@@ -20,6 +20,7 @@ public static partial class Program
         Engine.Boot(Path.Combine(root, "001_VRMeeting"), Path.Combine(root, "002_Valsafen"));
         SetupVrSystem();
         SetupAssistant();
+        SetupDesktop();
         Engine.Step();
         SetupStreaming(args);
         string line;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using mcDesktopCapture;
-using uDesktopDuplication;
 using UnityEngine;
 using uWindowCapture;
 using VRMeeting.DesktopViewer;

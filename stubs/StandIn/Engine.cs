@@ -36,6 +36,9 @@ namespace StandIn
         /// <summary>The platform Application.platform reports; set by the host.</summary>
         public static RuntimePlatform Platform { get; set; } = RuntimePlatform.WindowsPlayer;
 
+        /// <summary>The graphics API SystemInfo.graphicsDeviceType reports; set by the host.</summary>
+        public static UnityEngine.Rendering.GraphicsDeviceType GraphicsDevice { get; set; } = UnityEngine.Rendering.GraphicsDeviceType.Direct3D11;
+
         /// <summary>The content roots (product folders holding Resources/ and ProjectSettings/).</summary>
         public static IReadOnlyList<string> ContentRoots { get; private set; } = Array.Empty<string>();
 
@@ -64,10 +67,12 @@ namespace StandIn
             Time.time = 0;
             Time.deltaTime = FrameTime;
             Platform = RuntimePlatform.WindowsPlayer;
+            GraphicsDevice = UnityEngine.Rendering.GraphicsDeviceType.Direct3D11;
             ContentRoots = contentRoots.Select(Path.GetFullPath).ToArray();
             AssetLoader.Reset();
             PlayerPrefs.Clear();
             VRDevices.Reset();
+            Desktop.Reset();
             LoadLayers();
             IsBooted = true;
             foreach (var m in LoadAssemblies().SelectMany(a => a.GetTypes()).SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))

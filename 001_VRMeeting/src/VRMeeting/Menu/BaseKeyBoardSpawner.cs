@@ -28,6 +28,14 @@ namespace VRMeeting.Menu
             }
         }
 
+        /// <summary>
+        /// Whether the keyboard is this spawner's and shown.
+        /// </summary>
+        public bool IsKeyboardEnabled()
+        {
+            return IsCurrentKeyboardUsed() && ManagerComponent<MultiLanguageKeyboardManager>.Instance.IsCurrentKeyboardVisible();
+        }
+
         public bool IsCurrentKeyboardUsed()
         {
             MultiLanguageKeyboardManager tempKeyboardManager = ManagerComponent<MultiLanguageKeyboardManager>.Instance;

@@ -53,6 +53,11 @@ namespace VRMeeting.Menu
             return inputString;
         }
 
+        public void ClearInputString()
+        {
+            inputString = string.Empty;
+        }
+
         public bool IsKeyboardUser(BaseKeyBoardSpawner inSpawner)
         {
             return null != currentKeyboard && currentKeyboardUser == inSpawner;
@@ -74,8 +79,7 @@ namespace VRMeeting.Menu
                 currentKeyboardUser = inSpawner;
                 inputString = string.Empty;
             }
-            currentKeyboard.transform.position = inSpawner.transform.position;
-            currentKeyboard.transform.rotation = inSpawner.transform.rotation;
+            MultiKeyboardTransHandler.Place(currentKeyboard.transform, inSpawner.transform);
             currentKeyboard.gameObject.SetActive(currentKeyboardLanguageType != KeyboardLanguageType.VIEWER_CANVAS);
         }
 

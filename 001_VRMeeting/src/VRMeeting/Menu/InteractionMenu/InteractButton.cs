@@ -12,6 +12,14 @@ namespace VRMeeting.Menu.InteractionMenu
     {
         public UnityEvent onClick = new UnityEvent();
 
+        /// <summary>
+        /// A disabled button takes no clicks.
+        /// </summary>
+        public void SetBtnEnable(bool inIsEnable)
+        {
+            enabled = inIsEnable;
+        }
+
         public void OnPointerClick(PointerEventData eventData)
         {
             Debug.Log("[InteractButton][OnPointerClick] " + name);
