@@ -21,6 +21,7 @@ public static partial class Program
         SetupVrSystem();
         SetupAssistant();
         SetupWebView();
+        SetupDesktop();
         Engine.Step();
         SetupStreaming(args);
         SetupModels();

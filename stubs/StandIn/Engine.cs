@@ -44,6 +44,8 @@ namespace StandIn
 
         /// <summary>The URLs the app asked the system to open (Application.OpenURL), in order.</summary>
         public static List<string> OpenedUrls { get; } = new List<string>();
+        /// <summary>The graphics API SystemInfo.graphicsDeviceType reports; set by the host.</summary>
+        public static UnityEngine.Rendering.GraphicsDeviceType GraphicsDevice { get; set; } = UnityEngine.Rendering.GraphicsDeviceType.Direct3D11;
 
         /// <summary>The content roots (product folders holding Resources/ and ProjectSettings/).</summary>
         public static IReadOnlyList<string> ContentRoots { get; private set; } = Array.Empty<string>();
@@ -75,10 +77,12 @@ namespace StandIn
             Platform = RuntimePlatform.WindowsPlayer;
             ActiveSceneName = "";
             OpenedUrls.Clear();
+            GraphicsDevice = UnityEngine.Rendering.GraphicsDeviceType.Direct3D11;
             ContentRoots = contentRoots.Select(Path.GetFullPath).ToArray();
             AssetLoader.Reset();
             PlayerPrefs.Clear();
             VRDevices.Reset();
+            Desktop.Reset();
             LoadLayers();
             IsBooted = true;
             foreach (var m in LoadAssemblies().SelectMany(a => a.GetTypes()).SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
