@@ -21,8 +21,6 @@ namespace UnityEngine
 
         public Color color { get; set; } = Color.white;
 
-        public float GetFloat(string name) => m_Floats.TryGetValue(Shader.PropertyToID(name), out var f) ? f : 0f;
-
         public void SetFloat(string name, float value) => m_Floats[Shader.PropertyToID(name)] = value;
 
         public Vector4 GetVector(int nameID) => m_Vectors.TryGetValue(nameID, out var v) ? v : Vector4.zero;

@@ -132,8 +132,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
         public void LookAt(Vector3 worldPosition)
         {
             var dir = worldPosition - position;

@@ -37,8 +37,6 @@ namespace UnityEngine.Events
 
         public void RemoveListener(UnityAction call) => m_Listeners.Remove(call);
 
-        public void RemoveAllListeners() => m_Listeners.Clear();
-
         public void Invoke()
         {
             InvokePersistent(Array.Empty<object>());
@@ -57,8 +55,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) => m_Listeners.Add(call);
 
         public void RemoveListener(UnityAction<T0> call) => m_Listeners.Remove(call);
-
-        public void RemoveAllListeners() => m_Listeners.Clear();
 
         public void Invoke(T0 arg0)
         {
