@@ -44,6 +44,7 @@ namespace StandIn
 
         /// <summary>The URLs the app asked the system to open (Application.OpenURL), in order.</summary>
         public static List<string> OpenedUrls { get; } = new List<string>();
+
         /// <summary>The graphics API SystemInfo.graphicsDeviceType reports; set by the host.</summary>
         public static UnityEngine.Rendering.GraphicsDeviceType GraphicsDevice { get; set; } = UnityEngine.Rendering.GraphicsDeviceType.Direct3D11;
 
@@ -243,7 +244,7 @@ namespace StandIn
         private static IEnumerable<MonoBehaviour> Behaviours()
         {
             return s_Scene.Where(g => !g.m_Destroyed).SelectMany(g => g.m_Components.OfType<MonoBehaviour>())
-                .OrderBy(b => b.GetType().GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0)
+                .OrderBy(b => Reflect.ExecutionOrder(b.GetType()))
                 .ThenBy(b => b.GetInstanceID());
         }
 

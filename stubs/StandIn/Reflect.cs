@@ -14,6 +14,13 @@ namespace StandIn
         private const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         private static readonly ConcurrentDictionary<(Type, string), MethodInfo> s_Messages = new ConcurrentDictionary<(Type, string), MethodInfo>();
         private static readonly ConcurrentDictionary<Type, FieldInfo[]> s_Fields = new ConcurrentDictionary<Type, FieldInfo[]>();
+        private static readonly ConcurrentDictionary<Type, int> s_ExecutionOrders = new ConcurrentDictionary<Type, int>();
+
+        /// <summary>The type's [DefaultExecutionOrder], 0 without one.</summary>
+        public static int ExecutionOrder(Type type)
+        {
+            return s_ExecutionOrders.GetOrAdd(type, t => t.GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0);
+        }
 
         /// <summary>A parameterless message method (Awake, Update, ...) declared on the type or a base.</summary>
         public static MethodInfo Message(Type type, string name)
