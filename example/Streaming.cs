@@ -17,6 +17,7 @@ public static partial class Program
         var camera = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         camera.transform.position = new Vector3(0, 0, -3);
         var controller = new GameObject("StreamController").AddComponent<StreamController>();
+        controller.streamControllerMonobehaviourConfiguration.viewerCamera = camera;
         var model = new GameObject("StreamingModel").AddComponent<StreamingModel>();
         model.streamController = controller;
         model.sourceUrl = url;

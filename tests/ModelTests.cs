@@ -186,6 +186,19 @@ public class ModelTests
     }
 
     [Fact]
+    public void StreamedModel_UnderTheDevicesSettings_IsRefinedPastItsRootThreeMetresAway()
+    {
+        var device = Device();
+        Join();
+        Open("hall.gltf", streaming: true);
+        Assert.True(Engine.RunUntil(() => device.GetComponentInChildren<StreamingModel>()?.m_implementation?.IsInitialized == true));
+        var model = device.GetComponentInChildren<StreamingModel>();
+        VRSystem.instance.HmdManager.CameraEyeObj.transform.position = model.transform.position + new Vector3(0, 0, -3);
+        Engine.Step(2);
+        Assert.Equal(new[] { "Left", "Right" }, model.GetComponentsInChildren<MeshRenderer>().Select(r => r.name).OrderBy(n => n));
+    }
+
+    [Fact]
     public void Downloads_AtMostTwoAtOnce_ThroughTheHardDiskCache()
     {
         Device();

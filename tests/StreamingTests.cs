@@ -290,5 +290,10 @@ public class StreamingTests
         Load(model);
         Engine.Step();
         Assert.Equal("Triangles: 24 / 1000000\nNodes: 2 / 3\nDownloads: 1 (0.9 KB)", debugger.textElementToUpdate.text);
+
+        // The example's "camera" command: the viewer camera moved far away shows the root alone.
+        controller.streamControllerMonobehaviourConfiguration.viewerCamera.transform.position = new Vector3(0, 0, -5000);
+        Engine.Step();
+        Assert.StartsWith("Triangles: 12 / 1000000\nNodes: 1 / 3", debugger.textElementToUpdate.text);
     }
 }

@@ -17,8 +17,9 @@ public class ValsafenBasicsTests
     {
         int st = Shader.PropertyToID("_MainTex_ST"), rot = Shader.PropertyToID("_MainTex_Rot");
         var material = new Material((Shader)null);
-        // Scale (2, 3) rotated by 30 degrees, written as FromMatrix reads it.
-        material.SetVector(st, new Vector4(2 * Mathf.Cos(30 * Mathf.Deg2Rad), 1.5f, 0, 0));
+        // Scale (2, 3) rotated by 30 degrees; float2x2 takes the four numbers row by row, so the
+        // sine's sign is the rotation's x, not the scale-transform's y.
+        material.SetVector(st, new Vector4(2 * Mathf.Cos(30 * Mathf.Deg2Rad), -1.5f, 0, 0));
         material.SetVector(rot, new Vector4(3 * Mathf.Cos(30 * Mathf.Deg2Rad), 1f, 0, 0));
         var uv = UvTransform.FromMaterial(material, st, rot);
         Assert.Equal(30f, uv.rotation, 3);
@@ -26,7 +27,7 @@ public class ValsafenBasicsTests
         Assert.Equal(3f, uv.scale.y, 4);
 
         // A negative sine puts the angle in the second half turn.
-        material.SetVector(st, new Vector4(2 * Mathf.Cos(30 * Mathf.Deg2Rad), -1.5f, 0, 0));
+        material.SetVector(rot, new Vector4(-3 * Mathf.Cos(30 * Mathf.Deg2Rad), 1f, 0, 0));
         Assert.Equal(330f, UvTransform.FromMaterial(material, st, rot).rotation, 3);
     }
 

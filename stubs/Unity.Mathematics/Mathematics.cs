@@ -1,5 +1,6 @@
-// Stand-in for the Unity.Mathematics package: float2, float2x2 (columns c0, c1) and math, as the
-// products call them.
+// Stand-in for the Unity.Mathematics package: float2, float2x2 (columns c0, c1; its four-number
+// constructor takes them row by row, as the package's does) and math, as the products
+// call them.
 using System;
 
 namespace Unity.Mathematics
@@ -21,11 +22,11 @@ namespace Unity.Mathematics
         public float2 c0;
         public float2 c1;
 
-        /// <summary>Columns c0 = (c0x, c0y) and c1 = (c1x, c1y), as the products' callers state.</summary>
-        public float2x2(float c0x, float c0y, float c1x, float c1y)
+        /// <summary>Row by row, as the package takes them: c0 = (m00, m10) and c1 = (m01, m11).</summary>
+        public float2x2(float m00, float m01, float m10, float m11)
         {
-            c0 = new float2(c0x, c0y);
-            c1 = new float2(c1x, c1y);
+            c0 = new float2(m00, m10);
+            c1 = new float2(m01, m11);
         }
     }
 

@@ -25,7 +25,7 @@ namespace Valsafen
 
             public float CloseUpDistanceFactor = 0.5f;
 
-            [Tooltip("A node is refined while the camera is within its radius times MaximumQuality.")]
+            [Tooltip("A node is refined while the camera is within its radius times MaximumQuality; 0 sets no maximum.")]
             public float MaximumQuality = 10f;
 
             [Tooltip("A model file larger than this fails to load.")]
@@ -139,12 +139,18 @@ namespace Valsafen
 
         private float RefineDistance(ModelImplementation.Node node)
         {
-            return node.Model.WorldBounds(node, 0f).extents.magnitude * m_options.MaximumQuality * (1 + node.Model.QualityPriority);
+            return Size(node) * m_options.MaximumQuality;
+        }
+
+        /// <summary>The node's radius times the model's quality priority.</summary>
+        private float Size(ModelImplementation.Node node)
+        {
+            return node.Model.WorldBounds(node, 0f).extents.magnitude * (1 + node.Model.QualityPriority);
         }
 
         private float Priority(ModelImplementation.Node node, Vector3 cameraPosition)
         {
-            return RefineDistance(node) / Mathf.Max(Distance(node, cameraPosition), 1e-4f);
+            return Size(node) / Mathf.Max(Distance(node, cameraPosition), 1e-4f);
         }
 
         /// <summary>
@@ -155,6 +161,10 @@ namespace Valsafen
         {
             // A node without a mesh has no coarse form to show.
             if (node.Source.Mesh == null)
+            {
+                return true;
+            }
+            if (m_options.MaximumQuality == 0f)
             {
                 return true;
             }
