@@ -1,9 +1,10 @@
 // The assistant's part of the start: starts the server stand-in (the AI service), places what the
 // meeting room's scene holds for the assistant (its manager with the guide NPC, the in-room keyboard
 // manager, the NPC's name card and the chat panel beside the NPC, the headset at standing height) and
-// hands the pointer and the keyboard to the commands `click <path>` (e.g.
+// hands the pointer, the keyboard and the microphone to the commands `click <path>` (e.g.
 // NpcAiChatFullUi/FullMode/Canvas/KeyboardModeUi/SendButton), `type <text>` (into the focused input
-// field) and `key <KeyCode>`.
+// field), `key <KeyCode>` and `say <words>` (into the microphone, e.g. after a click of
+// NpcAiChatFullUi/FullMode/Canvas/StartButton).
 using System;
 using System.IO;
 using CommonComponent;
@@ -43,5 +44,6 @@ public static partial class Program
             }
         };
         Commands["key"] = arg => Keyboard.Press(Enum.Parse<KeyCode>(arg));
+        Commands["say"] = MicrophoneDevice.Say;
     }
 }

@@ -144,17 +144,22 @@ public class AssistantTests
     }
 
     [Fact]
-    public void AfterASpokenTurnsAnswerThePanelListensAgain()
+    public void SpokenTurnEndsInSilenceIsAnsweredWithTheWordsHeardAndThePanelListensAgain()
     {
         Click("FullMode/Canvas/StartButton");
-        // The recognised speech goes to the assistant as the user's text.
-        AssistantManager.instance.SendTextToCurrentAiSolution("turn on the lights");
-        Assert.Equal("Processing", Icon());
-        Assert.False(MicOpen());
+        for (int turn = 1; turn <= 2; turn++)
+        {
+            MicrophoneDevice.Say("where is room " + turn);
+            Assert.True(Engine.RunUntil(() => Bubbles().Length == 1 + 2 * turn && MicOpen()));
+            Assert.Equal(new[] { "me: where is room " + turn, $"npc: You asked me \"where is room {turn}\" (question {turn} to GuideAssistant)." }, Bubbles().Skip(2 * turn - 1));
+            Assert.Equal("Listening", Icon());
+        }
 
-        Assert.True(Engine.RunUntil(MicOpen));
-        Assert.Equal("Listening", Icon());
-        Assert.Equal("npc: You asked me \"turn on the lights\" (question 1 to GuideAssistant).", Bubbles().Last());
+        Click("FullMode/Canvas/StopButton");
+        var shown = Bubbles();
+        MicrophoneDevice.Say("not heard");
+        Engine.Step(90);
+        Assert.Equal(shown, Bubbles());
     }
 
     [Fact]

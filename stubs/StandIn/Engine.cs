@@ -83,6 +83,7 @@ namespace StandIn
             AssetLoader.Reset();
             PlayerPrefs.Clear();
             VRDevices.Reset();
+            MicrophoneDevice.Reset();
             Desktop.Reset();
             LoadLayers();
             IsBooted = true;

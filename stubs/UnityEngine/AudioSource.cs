@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.AudioSource and AudioClip: state only (nothing is heard); a clip plays for
-// its length from Play until Stop.
+// its length from Play until Stop. Only a microphone recording (UnityEngine.Microphone) holds samples.
 namespace UnityEngine
 {
     public class AudioSource : Behaviour
@@ -19,11 +19,27 @@ namespace UnityEngine
         [SerializeField]
         private float m_Length = 0f;
 
+        internal float[] m_Data;
+
         public float length => m_Length;
+
+        public int frequency { get; private set; }
+
+        public int samples { get; private set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, m_Length = (float)lengthSamples / frequency };
+            return new AudioClip { name = name, m_Length = (float)lengthSamples / frequency, frequency = frequency, samples = lengthSamples };
+        }
+
+        /// <summary>Copies samples from offsetSamples on, wrapping round the clip's end.</summary>
+        public bool GetData(float[] data, int offsetSamples)
+        {
+            for (int i = 0; i < data.Length; i++)
+            {
+                data[i] = m_Data == null ? 0f : m_Data[(offsetSamples + i) % m_Data.Length];
+            }
+            return true;
         }
     }
 }
