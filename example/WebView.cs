@@ -1,7 +1,8 @@
 // The web views' part of the start: places what the meeting room and the viewer's 2D menu would
 // hold (the signed-in account, an in-room browser panel with its popup spawner, the 2D menu whose
 // login view the login menu controller drives) and hands the user's actions to the commands
-// `browse <url>`, `popup <url>` (open a link in a new window), `login <url>` and `logout`.
+// `browse <url>`, `popup <url>` (open a link in a new window), `message <json>` (the page posts a
+// message), `closepopup` (the latest popup's page closes its window), `login <url>` and `logout`.
 using System;
 using System.IO;
 using CommonComponent;
@@ -19,10 +20,16 @@ public static partial class Program
         UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UI/VRMeeting2DMenu"));
 
         var browser = new GameObject("Browser").AddComponent<VuplexWebView>();
-        browser.SetNewBrowserUISpawner(browser.gameObject.AddComponent<NewWebViewUISpawner>());
+        var spawner = browser.gameObject.AddComponent<NewWebViewUISpawner>();
+        browser.SetNewBrowserUISpawner(spawner);
         browser.Show(true);
+        browser.onNodeEditableChanged = (node, editable, password) => Console.WriteLine($"[Example] browser editable: {editable}, password: {password}");
+        browser.onCursorChanged = cursor => Console.WriteLine($"[Example] browser cursor: {cursor}");
+        browser.onMessage = (type, value) => Console.WriteLine($"[Example] browser message: {type} {value}");
         Commands["browse"] = url => browser.SetUrl(url, loaded => Console.WriteLine($"[Example] browser page loaded: {loaded}"));
         Commands["popup"] = url => ((StandaloneWebView)browser.GetComponentInChildren<WebViewPrefab>().WebView).OpenPopup(url);
+        Commands["message"] = json => ((StandaloneWebView)browser.GetComponentInChildren<WebViewPrefab>().WebView).PostMessage(json);
+        Commands["closepopup"] = arg => ((StandaloneWebView)spawner.GetLastPopupWebView().GetComponentInChildren<WebViewPrefab>().WebView).RequestClose();
 
         var login = new ViveportUserLoginCanvasWebViewMenuControllerImpl();
         login.UrlChangedCallback = (url, type) => Console.WriteLine($"[Example] login view ({type}) at {url}");

@@ -206,7 +206,7 @@ public class WebViewTests
     }
 
     [Fact]
-    public void APopupOpensInANewPanelThatAdoptsThePopupsBrowser()
+    public void APopupOpensInANewPanelThatAdoptsThePopupsBrowserAndClosesWithItsPage()
     {
         var view = Browser();
         var spawner = view.gameObject.AddComponent<NewWebViewUISpawner>();
@@ -218,10 +218,14 @@ public class WebViewTests
         Assert.True(Engine.RunUntil(() => popupWeb.Title == "Popup" && WebViewOf(popup) != null));
         Assert.Same(popupWeb, WebViewOf(popup));
         Assert.Same(popup.GetShareMaterial(), view.GetShareMaterial());
+
+        popupWeb.RequestClose();
+        Engine.Step();
+        Assert.True(popup.GetComponentInChildren<WebViewPrefab>() == null && popupWeb.IsDisposed);
     }
 
     [Fact]
-    public void TheLoginViewOpensStretchedUnderTheLoginRootLoadsTheEarlierUrlAndClosesAgain()
+    public void TheLoginViewOpensStretchedUnderTheLoginRootLoadsTheEarlierUrlClosesAndOpensAgain()
     {
         var login = LoginView(out var root);
         var modes = new List<ViewerCommonLoginWebViewCanvasMode>();
@@ -261,6 +265,11 @@ public class WebViewTests
         Assert.Equal(0, root.childCount);
         Assert.True(web.IsDisposed);
         Assert.False(root.gameObject.activeSelf);
+
+        login.InitCanvasWebView();
+        login.SetUrl(page = Page("Again"));
+        Assert.True(Engine.RunUntil(() => urls.Count == 2));
+        Assert.Equal("Viewer " + page, urls[1]);
     }
 
     [Fact]

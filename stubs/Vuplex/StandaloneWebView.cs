@@ -3,8 +3,8 @@
 // reports Started and Finished (or Failed) progress, URL and title changes, keeps the cookies that
 // responses set per domain (one jar for all web views, as one browser process does), records the
 // keys, pointer input and scripts it is given (scripts are not run: there is no script engine) and
-// lets the host post the page's window.vuplex.postMessage messages (PostMessage) and open a popup
-// (OpenPopup). Events are raised on the frame loop.
+// lets the host post the page's window.vuplex.postMessage messages (PostMessage), open a popup
+// (OpenPopup) and have the page close its window (RequestClose). Events are raised on the frame loop.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -224,6 +224,12 @@ namespace Vuplex.WebView
         public void PostMessage(string json)
         {
             MessageEmitted?.Invoke(this, new EventArgs<string>(json));
+        }
+
+        /// <summary>Host: the page asks to close its window (window.close()).</summary>
+        public void RequestClose()
+        {
+            CloseRequested?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>Host: the page opens url in a new window; the popup's web view, or this one in

@@ -4,7 +4,8 @@ namespace SelteRen
 {
     /// <summary>
     /// Opens a page's popups in new browser panels beside the browser that asked for them. Each panel
-    /// is a VuplexWebView, which adopts the popup's browser when it starts.
+    /// is a VuplexWebView, which adopts the popup's browser when it starts and, like its opener, has a
+    /// spawner of its own for the popups its page opens and closes.
     /// </summary>
     public class NewWebViewUISpawner : MonoBehaviour, INewWebViewUISpawner
     {
@@ -16,6 +17,7 @@ namespace SelteRen
             GameObject popupObj = new GameObject("PopupWebView");
             popupObj.transform.SetParent(transform.parent, false);
             lastPopupWebView = popupObj.AddComponent<VuplexWebView>();
+            lastPopupWebView.SetNewBrowserUISpawner(popupObj.AddComponent<NewWebViewUISpawner>());
             lastPopupWebView.SetUrl(url);
             lastPopupWebView.Show(true);
         }

@@ -1,10 +1,14 @@
+using CommonComponent;
 using UnityEngine;
+using VRMeeting.Events.ViewerMode;
+using VRMeeting.NoneVR;
 
 namespace VRMeeting
 {
     /// <summary>
     /// The 2D menu of the non-VR viewer: its canvases hold the viewer's panels (found with
-    /// GetComponentInChildren) and the common login account panel.
+    /// GetComponentInChildren) and the common login account panel, shown again when the login web
+    /// view canvas turns to the login account page.
     /// </summary>
     public class VRMeeting2DMenuManager : MonoBehaviour
     {
@@ -16,6 +20,16 @@ namespace VRMeeting
         private void Awake()
         {
             instance = this;
+        }
+
+        private void OnEnable()
+        {
+            EventBus.StartListeningEvent<ViewerModeUpdateWebViewCanvasModeEvent>(OnUpdateWebViewCanvasMode);
+        }
+
+        private void OnDisable()
+        {
+            EventBus.StopListeningEvent<ViewerModeUpdateWebViewCanvasModeEvent>(OnUpdateWebViewCanvasMode);
         }
 
         private void OnDestroy()
@@ -35,6 +49,14 @@ namespace VRMeeting
         {
             Debug.Log("[VRMeeting2DMenuManager][SetViewerCommonLoginAccountVisible] " + isVisible);
             viewerCommonLoginAccountRoot.gameObject.SetActive(isVisible);
+        }
+
+        private void OnUpdateWebViewCanvasMode(ViewerModeUpdateWebViewCanvasModeEvent evt)
+        {
+            if (evt.canvasMode == ViewerCommonLoginWebViewCanvasMode.LoginAccount)
+            {
+                SetViewerCommonLoginAccountVisible(true);
+            }
         }
     }
 }
