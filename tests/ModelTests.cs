@@ -352,6 +352,24 @@ public class ModelTests
     }
 
     [Fact]
+    public void StreamedModel_HiddenAndShownAgain_KeepsItsContentAndMemoryEstimate()
+    {
+        var device = Device();
+        Join();
+        Open("hall.gltf", streaming: true);
+        Assert.True(Engine.RunUntil(() => Infos().Length == 1 && Infos()[0].modelMemoryUsageMB > 0));
+        var shown = Infos()[0];
+        EventBus.TriggerEvent(new VRMeetingMultiplayerChangeRoomDisplayGroupEvent(1));
+        Engine.Step();
+        EventBus.TriggerEvent(new VRMeetingMultiplayerChangeRoomDisplayGroupEvent(0));
+        Assert.True(Engine.RunUntil(() => LogCount(" nodes") == 2));
+        Engine.Step(10);
+        Assert.Same(device.transform, shown.placedObject.transform.parent);
+        Assert.NotNull(shown.placedObject.GetComponentInChildren<StreamingModel>());
+        Assert.Equal(shown.modelMemoryUsageMB, Infos().Single().modelMemoryUsageMB);
+    }
+
+    [Fact]
     public void ToolAndMenuEvents_KeepTheFlagsAndCounters()
     {
         var device = Device();

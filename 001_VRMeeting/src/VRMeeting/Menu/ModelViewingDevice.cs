@@ -1189,7 +1189,8 @@ namespace VRMeeting.Menu
 
         private void OnModelLoaded(SharedModel model, GameObject root)
         {
-            if (this.isDestroy)
+            // A streamed model calls back again each time it is shown: a loaded model stays as it is.
+            if (this.isDestroy || model.state == SharedModelState.Loaded)
             {
                 return;
             }
