@@ -31,9 +31,9 @@ public static partial class Program
         {
             var parts = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             var url = File.Exists(parts[0]) ? new Uri(Path.GetFullPath(parts[0])).AbsoluteUri : parts[0];
-            var file = new FileInfo(new Uri(url).IsFile ? new Uri(url).LocalPath : "");
-            long size = file.Exists ? file.Length : 0;
-            long updated = file.Exists ? new DateTimeOffset(file.LastWriteTimeUtc).ToUnixTimeSeconds() : 0;
+            var file = new Uri(url).IsFile ? new FileInfo(new Uri(url).LocalPath) : null;
+            long size = file != null && file.Exists ? file.Length : 0;
+            long updated = file != null && file.Exists ? new DateTimeOffset(file.LastWriteTimeUtc).ToUnixTimeSeconds() : 0;
             EventBus.TriggerEvent(new Open3DModelFileEvent(url, Path.GetFileName(new Uri(url).LocalPath), size, updated, parts.Length > 1 && parts[1] == "streaming"));
         };
         Commands["models"] = arg => EventBus.TriggerEvent(new RetrieveSharedModelPlacedInfosEvent());
