@@ -1,7 +1,8 @@
 // The shared 3D models' part of the start: the meeting's managers, a ModelViewingDevice and the AR
 // test room; the signed-in user joins room-0001 of the server stand-in. As the file browser does,
 // "open <file or url> [streaming]" raises Open3DModelFileEvent (a polygon-streaming model with
-// "streaming"); "models" prints the placed models; "artest" clicks the AR test button.
+// "streaming"); "models" prints the placed models; "artest" clicks the AR test button. The dialog
+// that asks the user before another player's model downloads is placed as the room's scene would.
 using System;
 using System.IO;
 using CommonComponent;
@@ -22,6 +23,7 @@ public static partial class Program
         Object.Instantiate(Resources.Load<GameObject>("Managers/VRMeetingManagers"));
         Engine.RunUntil(() => SocialManager.instance.SignInAccountId != null, 300);
         Object.Instantiate(Resources.Load<GameObject>("Menu/ModelViewingDevice"));
+        Object.Instantiate(Resources.Load<GameObject>("Menu/Ask3DModelConfirmDialog")).name = "Ask3DModelConfirmDialog";
         var arTest = Object.Instantiate(Resources.Load<GameObject>("AR/ARTestRoom")).GetComponent<ARTestController>();
         bool joined = false;
         ManagerComponent<VRMeetingJoinRoomManager>.Instance.JoinFileRoom("room-0001", "meeting", (result, message) => joined = true);

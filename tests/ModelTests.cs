@@ -352,6 +352,29 @@ public class ModelTests
     }
 
     [Fact]
+    public void AnotherPlayersModels_AreAskedOneAtATimeInTheShippedDialog_YesLoadsNoCloses()
+    {
+        var dialog = Object.Instantiate(Resources.Load<GameObject>("Menu/Ask3DModelConfirmDialog")).transform.Find("Dialog");
+        string Text(string child) => dialog.Find(child).GetComponent<TMPro.TextMeshProUGUI>().text;
+        Device();
+        Join();
+        Http(HttpMethod.Post, "/room/join", new JsonObject { ["roomId"] = "room-0001", ["password"] = "meeting", ["userId"] = "user-0002" });
+        foreach (var name in new[] { "a.gltf", "b.gltf" })
+        {
+            Http(HttpMethod.Post, "/room/models?token=" + Token, new JsonObject { ["url"] = Copy(), ["objectName"] = name, ["ownerName"] = "Second User", ["modelControlOwner"] = "user-0002" });
+        }
+        Http(HttpMethod.Post, "/room/messages?token=" + Token, new JsonObject { ["type"] = "Play3DModel", ["senderId"] = "user-0002", ["targets"] = "OTHERS" });
+        Assert.True(Engine.RunUntil(() => dialog.gameObject.activeSelf));
+        Assert.Equal(("a.gltf", "Download this 3D model?"), (Text("ModelNameText"), Text("QuestionText")));
+        Assert.True(Pointer.Click(dialog.Find("NoButton").gameObject));
+        Assert.Equal("b.gltf", Text("ModelNameText"));
+        Assert.True(Pointer.Click(dialog.Find("YesButton").gameObject));
+        Assert.False(dialog.gameObject.activeSelf);
+        Assert.True(Engine.RunUntil(() => Infos().Length == 1 && Infos()[0].placedObject != null));
+        Assert.Equal(("b.gltf", "Second User"), (Infos()[0].objectName, Infos()[0].ownerName));
+    }
+
+    [Fact]
     public void StreamedModel_HiddenAndShownAgain_KeepsItsContentAndMemoryEstimate()
     {
         var device = Device();
