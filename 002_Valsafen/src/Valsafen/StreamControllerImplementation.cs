@@ -137,9 +137,10 @@ namespace Valsafen
             ShownTriangles = loaded.Sum(m => m.ShownTriangles);
         }
 
+        /// <summary>MaximumQuality 0 sets no maximum: every distance is within it.</summary>
         private float RefineDistance(ModelImplementation.Node node)
         {
-            return Size(node) * m_options.MaximumQuality;
+            return m_options.MaximumQuality == 0f ? float.PositiveInfinity : Size(node) * m_options.MaximumQuality;
         }
 
         /// <summary>The node's radius times the model's quality priority.</summary>
@@ -161,10 +162,6 @@ namespace Valsafen
         {
             // A node without a mesh has no coarse form to show.
             if (node.Source.Mesh == null)
-            {
-                return true;
-            }
-            if (m_options.MaximumQuality == 0f)
             {
                 return true;
             }
