@@ -27,8 +27,9 @@ public static partial class Program
         browser.onCursorChanged = cursor => Console.WriteLine($"[Example] browser cursor: {cursor}");
         browser.onMessage = (type, value) => Console.WriteLine($"[Example] browser message: {type} {value}");
         Commands["browse"] = url => browser.SetUrl(url, loaded => Console.WriteLine($"[Example] browser page loaded: {loaded}"));
-        Commands["popup"] = url => ((StandaloneWebView)browser.GetComponentInChildren<WebViewPrefab>().WebView).OpenPopup(url);
-        Commands["message"] = json => ((StandaloneWebView)browser.GetComponentInChildren<WebViewPrefab>().WebView).PostMessage(json);
+        StandaloneWebView Page() => (StandaloneWebView)browser.GetComponentInChildren<WebViewPrefab>().WebView;
+        Commands["popup"] = url => Page().OpenPopup(url);
+        Commands["message"] = json => Page().PostMessage(json);
         Commands["closepopup"] = arg =>
         {
             var popup = spawner.GetLastPopupWebView() as Component;
