@@ -6,7 +6,6 @@
 // field), `key <KeyCode>` and `say <words>` (into the microphone, e.g. after a click of
 // NpcAiChatFullUi/FullMode/Canvas/StartButton).
 using System;
-using System.IO;
 using CommonComponent;
 using StandIn;
 using UnityEngine;
@@ -19,7 +18,6 @@ public static partial class Program
 {
     private static void SetupAssistant()
     {
-        Backend.Server.Start(Path.Combine(FindRoot(), "001_VRMeeting", "ProjectSettings", "Server.json"));
         VRSystem.instance.HmdManager.CameraHeadObj.transform.position = new Vector3(0f, 1.6f, 0f);
         new GameObject("KeyboardManager").AddComponent<MultiLanguageKeyboardManager>();
         Object.Instantiate(Resources.Load<GameObject>("Assistant/AssistantManager")).name = "AssistantManager";

@@ -19,7 +19,6 @@ public static partial class Program
 {
     private static void SetupModels()
     {
-        Backend.Server.Start(Path.Combine(FindRoot(), "001_VRMeeting", "ProjectSettings", "Server.json"));
         Object.Instantiate(Resources.Load<GameObject>("Managers/VRMeetingManagers"));
         Engine.RunUntil(() => SocialManager.instance.SignInAccountId != null, 300);
         Object.Instantiate(Resources.Load<GameObject>("Menu/ModelViewingDevice"));

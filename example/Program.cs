@@ -18,6 +18,7 @@ public static partial class Program
         var root = FindRoot();
         Engine.EchoLog = true;
         Engine.Boot(Path.Combine(root, "001_VRMeeting"), Path.Combine(root, "002_Valsafen"));
+        Backend.Server.Start(Path.Combine(root, "001_VRMeeting", "ProjectSettings", "Server.json"));
         SetupVrSystem();
         SetupAssistant();
         SetupWebView();

@@ -4,8 +4,6 @@
 // `browse <url>`, `popup <url>` (open a link in a new window), `message <json>` (the page posts a
 // message), `closepopup` (the latest popup's page closes its window), `login <url>` and `logout`.
 using System;
-using System.IO;
-using CommonComponent;
 using SelteRen;
 using UnityEngine;
 using VRMeeting;
@@ -15,8 +13,6 @@ public static partial class Program
 {
     private static void SetupWebView()
     {
-        Backend.Server.Start(Path.Combine(FindRoot(), "001_VRMeeting", "ProjectSettings", "Server.json"));
-        new GameObject("SocialManager").AddComponent<SocialManager>();
         UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UI/VRMeeting2DMenu"));
 
         var browser = new GameObject("Browser").AddComponent<VuplexWebView>();

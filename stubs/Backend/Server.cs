@@ -29,13 +29,10 @@ namespace Backend
             {
                 return;
             }
-            BaseUrl = JsonNode.Parse(File.ReadAllText(serverJsonPath))["baseUrl"].GetValue<string>().TrimEnd('/');
-            s_Listener = new HttpListener();
-            s_Listener.Prefixes.Add(BaseUrl + "/");
-            s_Listener.Start();
-            Task.Run(Serve);
-            // Each route file beside this one has a static Register(JsonNode settings).
             var settings = JsonNode.Parse(File.ReadAllText(serverJsonPath));
+            BaseUrl = settings["baseUrl"].GetValue<string>().TrimEnd('/');
+            // Each route file beside this one has a static Register(JsonNode settings); all routes
+            // are in place before the first request is taken.
             foreach (var type in typeof(Server).Assembly.GetTypes())
             {
                 if (type.Namespace == "Backend" && type.GetMethod("Register") is MethodInfo register)
@@ -43,15 +40,16 @@ namespace Backend
                     register.Invoke(null, new object[] { settings });
                 }
             }
+            s_Listener = new HttpListener();
+            s_Listener.Prefixes.Add(BaseUrl + "/");
+            s_Listener.Start();
+            Task.Run(Serve);
         }
 
         /// <summary>Registers the handler of "METHOD /path" (the path without its query string).</summary>
         public static void Map(string method, string path, Handler handler)
         {
-            lock (s_Routes)
-            {
-                s_Routes[method + " " + path] = handler;
-            }
+            s_Routes[method + " " + path] = handler;
         }
 
         private static async Task Serve()
@@ -66,11 +64,7 @@ namespace Backend
         private static void Answer(HttpListenerContext context)
         {
             var request = context.Request;
-            Handler handler;
-            lock (s_Routes)
-            {
-                s_Routes.TryGetValue(request.HttpMethod + " " + request.Url.AbsolutePath, out handler);
-            }
+            s_Routes.TryGetValue(request.HttpMethod + " " + request.Url.AbsolutePath, out var handler);
             int status = 200;
             JsonNode answer;
             try

@@ -35,49 +35,33 @@ namespace StandIn
                 return null;
             }
             var json = JsonNode.Parse(File.ReadAllText(file)).AsObject();
-            // Cache before reading fields, so assets that name each other resolve.
-            Object asset;
             if (json.ContainsKey("components") || json.ContainsKey("children"))
             {
-                asset = LoadPrefab(json);
+                return s_Cache[path] = LoadPrefab(json);
             }
-            else
-            {
-                asset = (Object)Activator.CreateInstance(Reflect.FindType(json["type"].GetValue<string>()), true);
-                asset.name = Path.GetFileName(path);
-                s_Cache[path] = asset;
-                if (json["fields"] is JsonObject fields)
-                {
-                    Serialization.ReadFields(fields, asset, (reference, type) => Resolve(reference, type, null));
-                }
-            }
+            var asset = (Object)Activator.CreateInstance(Reflect.FindType(json["type"].GetValue<string>()), true);
+            asset.name = Path.GetFileName(path);
+            // Cached before its fields are read, so assets that name each other resolve.
             s_Cache[path] = asset;
+            if (json["fields"] is JsonObject fields)
+            {
+                Serialization.ReadFields(fields, asset, (reference, type) => Resolve(reference, type, null));
+            }
             return asset;
         }
 
         private static GameObject LoadPrefab(JsonObject json)
         {
-            var nodes = new List<(GameObject go, JsonObject json)>();
+            var withFields = new List<(Component component, JsonObject fields)>();
             bool was = Engine.CreatingAsset;
             Engine.CreatingAsset = true;
             try
             {
-                var root = Build(json, null, nodes);
-                foreach (var (go, node) in nodes)
+                var root = Build(json, null, withFields);
+                // Read once the whole tree exists, so references into it resolve.
+                foreach (var (component, fields) in withFields)
                 {
-                    if (node["components"] is JsonArray components)
-                    {
-                        int i = 0;
-                        foreach (var c in components)
-                        {
-                            // A RectTransform entry stands for the object's own Transform.
-                            var component = go.m_Components.Where(x => x.GetType() != typeof(Transform)).ElementAt(i++);
-                            if (c["fields"] is JsonObject fields)
-                            {
-                                Serialization.ReadFields(fields, component, (reference, type) => Resolve(reference, type, root));
-                            }
-                        }
-                    }
+                    Serialization.ReadFields(fields, component, (reference, type) => Resolve(reference, type, root));
                 }
                 return root;
             }
@@ -87,7 +71,7 @@ namespace StandIn
             }
         }
 
-        private static GameObject Build(JsonObject json, Transform parent, List<(GameObject, JsonObject)> nodes)
+        private static GameObject Build(JsonObject json, Transform parent, List<(Component, JsonObject)> withFields)
         {
             var go = new GameObject(json["name"]?.GetValue<string>() ?? "GameObject", true);
             go.m_ActiveSelf = json["active"]?.GetValue<bool>() ?? true;
@@ -117,16 +101,19 @@ namespace StandIn
             {
                 foreach (var c in components)
                 {
-                    go.AddComponent(Reflect.FindType(c["type"].GetValue<string>()));
+                    var component = go.AddComponent(Reflect.FindType(c["type"].GetValue<string>()));
+                    if (c["fields"] is JsonObject fields)
+                    {
+                        withFields.Add((component, fields));
+                    }
                 }
             }
-            nodes.Add((go, json));
             if (json["children"] is JsonArray children)
             {
                 foreach (var child in children)
                 {
                     // go.transform: a RectTransform entry has replaced the Transform t.
-                    Build(child.AsObject(), go.transform, nodes);
+                    Build(child.AsObject(), go.transform, withFields);
                 }
             }
             return go;

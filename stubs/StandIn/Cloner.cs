@@ -13,7 +13,7 @@ namespace StandIn
 {
     internal static class Cloner
     {
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays, Vector3? position = null, Quaternion? rotation = null)
+        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
         {
             if (!original)
             {
@@ -39,11 +39,6 @@ namespace StandIn
                 if (parent != null)
                 {
                     t.SetParent(parent, worldPositionStays);
-                }
-                if (position.HasValue)
-                {
-                    t.position = position.Value;
-                    t.rotation = rotation.Value;
                 }
                 Engine.ActivateTree(copy);
                 return original is GameObject ? copy : (Object)map[original];

@@ -1,6 +1,6 @@
 // Part of the engine stand-in (Unity is the host and is not rebuilt): the scene's objects, the
 // lifecycle of behaviours (Awake, OnEnable, Start, Update, OnDisable, OnDestroy), the frame loop with
-// coroutines, Invoke/InvokeRepeating, end-of-frame Destroy and the continuations that `await` posts
+// coroutines, InvokeRepeating, end-of-frame Destroy and the continuations that `await` posts
 // back to the frame loop, as Unity's synchronization context does.
 using System;
 using System.Collections;
@@ -142,8 +142,6 @@ namespace StandIn
 
         public static int NameToLayer(string name) => name != null && s_Layers.TryGetValue(name, out var l) ? l : -1;
 
-        public static string LayerToName(int layer) => s_Layers.FirstOrDefault(kv => kv.Value == layer).Key ?? "";
-
         /// <summary>Runs frames.</summary>
         public static void Step(int frames = 1)
         {
@@ -213,14 +211,7 @@ namespace StandIn
             {
                 if (inv.Next <= Time.time + 1e-4f && inv.Owner && inv.Owner.gameObject.activeInHierarchy && s_Invokes.Contains(inv))
                 {
-                    if (inv.Rate > 0)
-                    {
-                        inv.Next += inv.Rate;
-                    }
-                    else
-                    {
-                        s_Invokes.Remove(inv);
-                    }
+                    inv.Next += inv.Rate;
                     Call(inv.Owner, Reflect.FindMethod(inv.Owner.GetType(), inv.Method, 0));
                 }
             }
@@ -439,7 +430,7 @@ namespace StandIn
         private static void DestroyBehaviour(MonoBehaviour b)
         {
             StopAllCoroutines(b);
-            CancelInvoke(b, null);
+            s_Invokes.RemoveAll(i => ReferenceEquals(i.Owner, b));
             if (b.m_Awoken && !b.m_Destroyed)
             {
                 Message(b, "OnDestroy");
@@ -542,19 +533,11 @@ namespace StandIn
             r.Handle.m_Done = true;
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, Coroutine handle)
+        internal static void StopCoroutine(Coroutine handle)
         {
             if (handle != null)
             {
                 handle.m_Done = true;
-            }
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var r in s_Routines.Where(r => r.Owner == owner && r.Stack.Contains(routine)))
-            {
-                r.Handle.m_Done = true;
             }
         }
 
@@ -566,7 +549,7 @@ namespace StandIn
             }
         }
 
-        // ---- Invoke / InvokeRepeating ----
+        // ---- InvokeRepeating ----
 
         private sealed class Invocation
         {
@@ -576,14 +559,9 @@ namespace StandIn
             public float Rate;
         }
 
-        internal static void Invoke(MonoBehaviour owner, string method, float time, float rate)
+        internal static void InvokeRepeating(MonoBehaviour owner, string method, float time, float rate)
         {
             s_Invokes.Add(new Invocation { Owner = owner, Method = method, Next = Time.time + time, Rate = rate });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            s_Invokes.RemoveAll(i => ReferenceEquals(i.Owner, owner) && (method == null || i.Method == method));
         }
 
         // ---- log ----

@@ -7,10 +7,10 @@ namespace UnityEngine
 
         public static bool isPlaying => StandIn.Engine.IsBooted;
 
-        /// <summary>The first content root's Assets folder (its ProjectSettings/ lies beside it).</summary>
         /// <summary>Where the app keeps its files between runs; the host chooses it (StandIn.Engine.PersistentDataPath).</summary>
         public static string persistentDataPath => StandIn.Engine.PersistentDataPath;
 
+        /// <summary>The first content root's Assets folder (its ProjectSettings/ lies beside it).</summary>
         public static string dataPath => System.IO.Path.Combine(StandIn.Engine.ContentRoots[0], "Assets");
 
         /// <summary>Hands the URL to the system (the host records it in StandIn.Engine.OpenedUrls).</summary>

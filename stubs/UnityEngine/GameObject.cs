@@ -118,19 +118,6 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var c = t.gameObject.GetComponent<T>();
-                if (c != null)
-                {
-                    return c;
-                }
-            }
-            return default;
-        }
-
         /// <summary>Finds an active scene object by name, or by path ("Root/Child") from a root.</summary>
         public static GameObject Find(string name)
         {

@@ -17,8 +17,6 @@ namespace UnityEngine
 
         public static int NameToLayer(string layerName) => StandIn.Engine.NameToLayer(layerName);
 
-        public static string LayerToName(int layer) => StandIn.Engine.LayerToName(layer);
-
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

@@ -19,8 +19,6 @@ namespace UnityEngine
             set => SetParent(value, true);
         }
 
-        public Transform root => m_Parent == null ? this : m_Parent.root;
-
         public int childCount => m_Children.Count;
 
         public Transform GetChild(int index) => m_Children[index];
@@ -117,8 +115,6 @@ namespace UnityEngine
 
         public Vector3 up => rotation * Vector3.up;
 
-        public Vector3 right => rotation * Vector3.right;
-
         public Vector3 TransformPoint(Vector3 p)
         {
             var local = m_LocalRotation * Vector3.Scale(m_LocalScale, p) + m_LocalPosition;
@@ -141,14 +137,10 @@ namespace UnityEngine
             }
         }
 
-        public void LookAt(Transform target) => LookAt(target.position);
-
         /// <summary>Rotates by Euler angles in local space (Space.Self), as Unity's default.</summary>
         public void Rotate(float xAngle, float yAngle, float zAngle)
         {
             m_LocalRotation = m_LocalRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
         }
-
-        public void Rotate(Vector3 eulers) => Rotate(eulers.x, eulers.y, eulers.z);
     }
 }

@@ -23,7 +23,7 @@ static int event_count, event_capacity;
 typedef int (*MONITORENUMPROC)(intptr_t monitor, intptr_t dc, RECT *rect, intptr_t data);
 typedef struct { int32_t cbSize; RECT rcMonitor, rcWork; uint32_t dwFlags; } MONITORINFO;
 
-/* Host: the monitors as left, top, width, height each; the cursor and the events start over. */
+/* Host: the monitors as left, top, width, height each; with reset, the cursor and the events start over. */
 void standin_set_monitors(int count, const int32_t *rects, int reset)
 {
     pthread_mutex_lock(&lock);

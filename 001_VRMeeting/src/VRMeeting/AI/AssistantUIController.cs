@@ -8,8 +8,8 @@ namespace VRMeeting.AI
 {
     /// <summary>
     /// Presents the assistant's answers one at a time: each shows as the NPC's chat text (Responding)
-    /// while the NPC's voice plays, and AudioPlayingFinished is reported once playback has ended (at
-    /// once when there is no audio). Also holds the guide NPC avatar that the chat panel is placed
+    /// while the NPC's voice plays, and AudioPlayingFinished is reported once playback has ended (on
+    /// the next frame when there is no audio). Also holds the guide NPC avatar that the chat panel is placed
     /// around.
     /// </summary>
     public class AssistantUIController : MonoBehaviour
