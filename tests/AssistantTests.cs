@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using CommonComponent;
 using StandIn;
@@ -27,7 +26,7 @@ public class AssistantTests
     public AssistantTests()
     {
         Host.Boot();
-        Backend.Server.Start(Path.Combine(Host.RepoRoot, "001_VRMeeting/ProjectSettings/Server.json"));
+        Host.StartServer();
         new GameObject("VRSystem").AddComponent<VRSystem>();
         head = VRSystem.instance.HmdManager.CameraHeadObj.transform;
         head.position = new Vector3(0f, 1.6f, 0f);
@@ -55,12 +54,18 @@ public class AssistantTests
 
     private bool NameCardClickable() => nameCard.transform.Find("Bg").gameObject.activeSelf && !nameCard.transform.Find("WhiteBg").gameObject.activeSelf;
 
-    /// <summary>Types the question, sends it and waits until the answer has played; returns the answer.</summary>
-    private string Ask(string question)
+    /// <summary>Types the question into the input field and sends it.</summary>
+    private void Send(string question)
     {
         Click(Input);
         Keyboard.Type(question);
         Click("FullMode/Canvas/KeyboardModeUi/SendButton");
+    }
+
+    /// <summary>Sends the question and waits until the answer has played; returns the answer.</summary>
+    private string Ask(string question)
+    {
+        Send(question);
         int count = Bubbles().Length;
         Assert.True(Engine.RunUntil(() => Bubbles().Length == count + 1 && Icon() == "Standby"));
         return Bubbles().Last();
@@ -74,9 +79,7 @@ public class AssistantTests
         Assert.Equal(new[] { "npc: Hi, I'm your AI assistant. Ask me anything about this meeting room." }, Bubbles());
         Assert.Equal("Standby", Icon());
 
-        Click(Input);
-        Keyboard.Type("What is VR?");
-        Click("FullMode/Canvas/KeyboardModeUi/SendButton");
+        Send("What is VR?");
         Assert.Equal("me: What is VR?", Bubbles().Last());
         Assert.Equal("Processing", Icon());
         Assert.False(MicOpen());
@@ -126,9 +129,7 @@ public class AssistantTests
     [Fact]
     public void StartListeningDropsTheAnswerInProgressAndStopReturnsToStandby()
     {
-        Click(Input);
-        Keyboard.Type("first");
-        Click("FullMode/Canvas/KeyboardModeUi/SendButton");
+        Send("first");
         Click("FullMode/Canvas/StartButton");
         Assert.Equal("Listening", Icon());
         Assert.True(MicOpen());
@@ -163,13 +164,6 @@ public class AssistantTests
     }
 
     [Fact]
-    public void FullModeStandsBesideTheAssistantAtHeadHeight()
-    {
-        // One unit along the NPC's forward (-z), turned -80 degrees about its up axis.
-        AssertNear(new Vector3(0.9848f, 1.6f, 1.8264f), panel.transform.position);
-    }
-
-    [Fact]
     public void SimpleModeFloatsAboveTheAssistantAndTurnsToTheHeadset()
     {
         Click("FullMode/Canvas/ToSimpleModeButton");
@@ -185,6 +179,7 @@ public class AssistantTests
 
         Click("SimpleMode/Canvas/ToFullModeButton");
         Assert.True(Find("FullMode").activeSelf);
+        // Full mode stands one unit along the NPC's forward (-z), turned -80 degrees about its up axis.
         AssertNear(new Vector3(0.9848f, 1.6f, 1.8264f), panel.transform.position);
         Engine.Step();
         AssertNear(new Vector3(0.9848f, 1.6f, 1.8264f), panel.transform.position);

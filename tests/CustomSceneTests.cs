@@ -41,7 +41,7 @@ public class CustomSceneTests
     {
         Host.Boot();
         room = new GameObject("Room");
-        Backend.Server.Start(Path.Combine(Host.RepoRoot, "001_VRMeeting/ProjectSettings/Server.json"));
+        Host.StartServer();
         new GameObject("VRSystem").AddComponent<VRSystem>();
         Object.Instantiate(Resources.Load<GameObject>("Managers/VRMeetingManagers"));
         new GameObject("ViverseCustomSceneManager").AddComponent<ViverseCustomSceneManager>();
@@ -58,7 +58,6 @@ public class CustomSceneTests
 
     private static Transform Head => VRSystem.instance.HmdManager.CameraHeadObj.transform;
 
-    private static int LogCount(string text) => Engine.Log.Count(l => l.message.Contains(text));
 
     [Fact]
     public void TeleportAreas_AreTaggedValidOrInvalid_OnTheTeleportLayer()
@@ -242,14 +241,7 @@ public class CustomSceneTests
         Assert.True(Engine.RunUntil(() => rig.position == destination.transform.position, 30));
         Assert.Equal(270f, rig.eulerAngles.y, 3);
         Assert.True(looks[0].activeSelf && !looks[2].activeSelf);
-        Assert.Equal(1, LogCount("[Transfer] index: 0"));
-    }
-
-    private static T Reaction<T>(InteractType type, Action<T> set) where T : InteractReaction, new()
-    {
-        var reaction = new T { interactType = type };
-        set(reaction);
-        return reaction;
+        Assert.Equal(1, Host.LogCount("[Transfer] index: 0"));
     }
 
     [Fact]
@@ -266,12 +258,12 @@ public class CustomSceneTests
         web.SetActive(false);
         var reactions = new List<InteractReaction>
         {
-            Reaction<ShowObject>(InteractType.ShowObject, r => r.theObject = lamp),
-            Reaction<HideObject>(InteractType.HideObject, r => r.theObject = wall),
-            Reaction<PlayAudio>(InteractType.PlayAudio, r => r.audioSource = speaker),
-            Reaction<PlayVideo>(InteractType.PlayVideo, r => r.videoPlayer = video),
-            Reaction<PlayAnimatior>(InteractType.PlayAnimatior, r => { r.animator = door; r.stateDefault = "Closed"; r.statePlay = "Open"; }),
-            Reaction<CreateWeb>(InteractType.CreateWeb, r => { r.webObject = web; r.url = "https://page.example"; }),
+            new ShowObject { interactType = InteractType.ShowObject, theObject = lamp },
+            new HideObject { interactType = InteractType.HideObject, theObject = wall },
+            new PlayAudio { interactType = InteractType.PlayAudio, audioSource = speaker },
+            new PlayVideo { interactType = InteractType.PlayVideo, videoPlayer = video },
+            new PlayAnimatior { interactType = InteractType.PlayAnimatior, animator = door, stateDefault = "Closed", statePlay = "Open" },
+            new CreateWeb { interactType = InteractType.CreateWeb, webObject = web, url = "https://page.example" },
             null,
         };
         var area = Marker("Area", 5, 0);
@@ -279,7 +271,7 @@ public class CustomSceneTests
         var kept = Marker("KeptArea", 5, 0);
         var bell = Marker("Bell");
         bell.SetActive(false);
-        EventBus.TriggerEvent(new AddAreaTrigger("area-2", kept, 1f, true, new List<InteractReaction> { Reaction<ShowObject>(InteractType.ShowObject, r => r.theObject = bell) }, new List<TimeLineEventModel>()));
+        EventBus.TriggerEvent(new AddAreaTrigger("area-2", kept, 1f, true, new List<InteractReaction> { new ShowObject { interactType = InteractType.ShowObject, theObject = bell } }, new List<TimeLineEventModel>()));
         Engine.Step();
         Assert.False(lamp.activeSelf || speaker.isPlaying || video.isPlaying || bell.activeSelf);
 
@@ -335,7 +327,7 @@ public class CustomSceneTests
         var timeLine = Marker("TimeLine");
         EventBus.TriggerEvent(new AddTimeLineEvent("timeline", timeLine, new List<InteractReaction> { new TimeLineShowObject { interactType = InteractType.ShowObject, theObject = sign, startTime = 0.2f } }));
         EventBus.TriggerEvent(new AddInteractButton("button-1", true, null, marker, looks[0], looks[1], looks[2],
-            new List<InteractReaction> { Reaction<ShowObject>(InteractType.ShowObject, r => r.theObject = lamp) },
+            new List<InteractReaction> { new ShowObject { interactType = InteractType.ShowObject, theObject = lamp } },
             new List<TimeLineEventModel> { new TimeLineEventModel { timeLineObject = timeLine, startEvent = true } }));
 
         var button = marker.transform.Find("CustomSceneInteractButton(Clone)").gameObject;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Backend;
 using CommonComponent;
@@ -31,7 +30,6 @@ public class DesktopTests
         return manager;
     }
 
-    private static Color32 Pixel(RenderTexture texture, int x, int y) => Gpu.ReadPixel(texture, x, y);
 
     [Fact]
     public void WindowsMonitorsArePublishedAtTheEncoderAreaAndBlittedWhileDisplayed()
@@ -43,15 +41,15 @@ public class DesktopTests
         Assert.Equal((1477, 623), (first.width, first.height));
         Assert.Equal((2560, 1080), (manager.GetMonitorWidth(0), manager.GetMonitorHeight(0)));
         Engine.Step(3);
-        Assert.Equal(default(Color32), Pixel(first, 1476, 622));
+        Assert.Equal(default(Color32), Gpu.ReadPixel(first, 1476, 622));
 
         // A capture error (the desktop has no Windows Graphics Capture) switched every texture to BitBlt.
         Assert.All(manager.GetComponentsInChildren<CustomUwcWindowTexture>(), t => Assert.Equal(uWindowCapture.CaptureMode.BitBlt, t.captureMode));
         manager.DisplayMonitor(0);
         manager.DisplayMonitor(0);
         Engine.Step(2);
-        Assert.Equal(Desktop.PixelAt(2559, 1079), Pixel(first, 1476, 622));
-        Assert.Equal(default(Color32), Pixel(manager.GetMonitorRenderTexture(1), 0, 0));
+        Assert.Equal(Desktop.PixelAt(2559, 1079), Gpu.ReadPixel(first, 1476, 622));
+        Assert.Equal(default(Color32), Gpu.ReadPixel(manager.GetMonitorRenderTexture(1), 0, 0));
 
         manager.UnDisplayMonitor(0);
         first.Release();
@@ -75,8 +73,8 @@ public class DesktopTests
             manager.DisplayMonitor(i);
         }
         Engine.Step(3);
-        Assert.Equal(Desktop.PixelAt(4 * 32, 0), Pixel(manager.GetMonitorRenderTexture(4), 0, 0));
-        Assert.Equal(default(Color32), Pixel(manager.GetMonitorRenderTexture(5), 0, 0));
+        Assert.Equal(Desktop.PixelAt(4 * 32, 0), Gpu.ReadPixel(manager.GetMonitorRenderTexture(4), 0, 0));
+        Assert.Equal(default(Color32), Gpu.ReadPixel(manager.GetMonitorRenderTexture(5), 0, 0));
     }
 
     [Fact]
@@ -120,8 +118,8 @@ public class DesktopTests
         Assert.Equal((1920, 1080), (manager.GetMonitorWidth(1), manager.GetMonitorHeight(1)));
         manager.StartCaptureDisplay();
         RenderTexture second = manager.GetMonitorRenderTexture(1);
-        Assert.True(Engine.RunUntil(() => Pixel(second, 1919, 1079).a != 0, 100));
-        Assert.Equal(Desktop.PixelAt(2560 + 1919, 1079), Pixel(second, 1919, 1079));
+        Assert.True(Engine.RunUntil(() => Gpu.ReadPixel(second, 1919, 1079).a != 0, 100));
+        Assert.Equal(Desktop.PixelAt(2560 + 1919, 1079), Gpu.ReadPixel(second, 1919, 1079));
 
         manager.SetCursorPositionByMonitorId(1, 5, 6);
         Assert.Equal(new Vector2(5, 6), manager.GetCursorPositionByMonitorId(1));
@@ -138,8 +136,8 @@ public class DesktopTests
         Engine.Step(2);
         Assert.Equal(new[] { 0, 1 }, heard);
         Assert.Equal(1920, manager.GetMonitorWidth(1));
-        Assert.Equal(Desktop.PixelAt(2559, 1079), Pixel(manager.GetMonitorRenderTexture(0), 2559, 1079));
-        Assert.Equal(default(Color32), Pixel(manager.GetMonitorRenderTexture(1), 0, 0));
+        Assert.Equal(Desktop.PixelAt(2559, 1079), Gpu.ReadPixel(manager.GetMonitorRenderTexture(0), 2559, 1079));
+        Assert.Equal(default(Color32), Gpu.ReadPixel(manager.GetMonitorRenderTexture(1), 0, 0));
     }
 
     [Fact]
@@ -150,8 +148,8 @@ public class DesktopTests
         Assert.Equal(new[] { "Monitor 1 (2560x1080)", "Monitor 2 (1920x1080)" }, capturer.GetAllMonitorInfos());
         capturer.StartCapture();
         RenderTexture second = capturer.GetCaptureRenderTexture(1);
-        Assert.True(Engine.RunUntil(() => Pixel(second, 10, 20).a != 0, 100));
-        Assert.Equal(Desktop.PixelAt(2570, 20), Pixel(second, 10, 20));
+        Assert.True(Engine.RunUntil(() => Gpu.ReadPixel(second, 10, 20).a != 0, 100));
+        Assert.Equal(Desktop.PixelAt(2570, 20), Gpu.ReadPixel(second, 10, 20));
         capturer.StopCapture();
         Assert.Contains((LogType.Log, "[CaptureThreadLoop] Capture thread loop ended"), Engine.Log.ToArray());
     }
@@ -193,7 +191,7 @@ public class DesktopTests
     [Fact]
     public void DesktopKeyboardSendsToTheRemoteDesktopWhileItIsInUse()
     {
-        Backend.Server.Start(Path.Combine(Host.RepoRoot, "001_VRMeeting/ProjectSettings/Server.json"));
+        Host.StartServer();
         RemoteDesktopRoutes.Received.Clear();
         new GameObject("KeyboardManager").AddComponent<VRMeeting.Menu.MultiLanguageKeyboardManager>();
         new GameObject("RemoteDesktopManager").AddComponent<RemoteDesktopManager>();

@@ -1,6 +1,7 @@
 // Test helper: does the host's part (boots the engine stand-in with both products' content).
 using System;
 using System.IO;
+using System.Linq;
 using StandIn;
 using Xunit;
 
@@ -24,4 +25,9 @@ public static class Host
     {
         Engine.Boot(Path.Combine(RepoRoot, "001_VRMeeting"), Path.Combine(RepoRoot, "002_Valsafen"));
     }
+
+    /// <summary>Starts the server stand-in at the meeting app's Server.json (once per process).</summary>
+    public static void StartServer() => Backend.Server.Start(Path.Combine(RepoRoot, "001_VRMeeting/ProjectSettings/Server.json"));
+
+    public static int LogCount(string text) => Engine.Log.Count(l => l.message.Contains(text));
 }

@@ -46,7 +46,7 @@ public class ModelTests
         Host.Boot();
         Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         cache = Path.Combine(Engine.PersistentDataPath, "3DModel");
-        Backend.Server.Start(Path.Combine(Host.RepoRoot, "001_VRMeeting/ProjectSettings/Server.json"));
+        Host.StartServer();
         Backend.RoomRoutes.Reset();
         new GameObject("VRSystem").AddComponent<VRSystem>();
         Object.Instantiate(Resources.Load<GameObject>("Managers/VRMeetingManagers"));
@@ -90,6 +90,10 @@ public class ModelTests
 
     private static JsonArray RoomModels() => Http(HttpMethod.Get, "/room/state?token=" + Token)["models"].AsArray();
 
+    /// <summary>A second player joins room-0001 over HTTP, as another client would.</summary>
+    private static void JoinSecondPlayer() =>
+        Http(HttpMethod.Post, "/room/join", new JsonObject { ["roomId"] = "room-0001", ["password"] = "meeting", ["userId"] = "user-0002" });
+
     private static void WaitForRoomModels(int count) => Assert.True(Engine.RunUntil(() => RoomModels().Count == count));
 
     /// <summary>The reply event T that the device raises while handling the question.</summary>
@@ -107,7 +111,6 @@ public class ModelTests
 
     private static int Budget() => Reply<ReturnPolygonStreamingBudgetEvent>(new RetrievePolygonStreamingBudgetEvent()).polygonStreamingBudget;
 
-    private static int LogCount(string text) => Engine.Log.Count(l => l.message.Contains(text));
 
     [Fact]
     public void Awake_BuildsItsStreamController_ViewedByTheViewerWindowInNonVrModeElseTheHeadset()
@@ -167,7 +170,7 @@ public class ModelTests
     {
         var device = Device();
         Join();
-        Http(HttpMethod.Post, "/room/join", new JsonObject { ["roomId"] = "room-0001", ["password"] = "meeting", ["userId"] = "user-0002" });
+        JoinSecondPlayer();
         Open("chair.gltf");
         Open("hall.gltf", streaming: true);
         WaitForRoomModels(2);
@@ -206,18 +209,18 @@ public class ModelTests
         Open();
         Open();
         Engine.Step();
-        Assert.Equal(2, LogCount("] download: "));
-        Assert.True(Engine.RunUntil(() => LogCount("[OnModelLoaded]") == 3));
+        Assert.Equal(2, Host.LogCount("] download: "));
+        Assert.True(Engine.RunUntil(() => Host.LogCount("[OnModelLoaded]") == 3));
 
         Open(first, "again.gltf", false, 1);
-        Assert.True(Engine.RunUntil(() => LogCount("[OnModelLoaded]") == 4));
-        Assert.Equal(3, LogCount("] download: "));
-        Assert.Equal(1, LogCount("] cached: "));
+        Assert.True(Engine.RunUntil(() => Host.LogCount("[OnModelLoaded]") == 4));
+        Assert.Equal(3, Host.LogCount("] download: "));
+        Assert.Equal(1, Host.LogCount("] cached: "));
 
         Open(first, "changed.gltf", false, 2);
         Open("file:///no/such/model.gltf", "missing.gltf", false, 1);
-        Assert.True(Engine.RunUntil(() => LogCount("[OnModelLoaded]") == 5 && LogCount("no/such/model.gltf: ") == 1));
-        Assert.Equal(5, LogCount("] download: "));
+        Assert.True(Engine.RunUntil(() => Host.LogCount("[OnModelLoaded]") == 5 && Host.LogCount("no/such/model.gltf: ") == 1));
+        Assert.Equal(5, Host.LogCount("] download: "));
 
         Ask3DModelConfirmEvent ask = null;
         EventBus.StartListeningEvent<Ask3DModelConfirmEvent>(e => ask = e);
@@ -227,7 +230,7 @@ public class ModelTests
         Assert.False(ask.isDownload);
         ask.onConfirm(false);
         Engine.Step(3);
-        Assert.Equal(5, LogCount("[OnModelLoaded]"));
+        Assert.Equal(5, Host.LogCount("[OnModelLoaded]"));
     }
 
     [Fact]
@@ -262,7 +265,7 @@ public class ModelTests
         WaitForRoomModels(0);
 
         Open();
-        Assert.Equal(1, LogCount("the host locked sharing"));
+        Assert.Equal(1, Host.LogCount("the host locked sharing"));
     }
 
     [Fact]
@@ -316,7 +319,7 @@ public class ModelTests
     {
         Device();
         Join();
-        Http(HttpMethod.Post, "/room/join", new JsonObject { ["roomId"] = "room-0001", ["password"] = "meeting", ["userId"] = "user-0002" });
+        JoinSecondPlayer();
         Open();
         WaitForRoomModels(1);
         Http(HttpMethod.Post, "/room/models?token=" + Token, new JsonObject { ["url"] = "file:///other.gltf", ["objectName"] = "other.gltf", ["modelControlOwner"] = "user-0002" });
@@ -357,10 +360,10 @@ public class ModelTests
         Assert.Equal(new[] { true, false }, infos.Select(i => i.isOwn));
         Assert.Equal(new DateTime(1970, 1, 2, 0, 0, 0, DateTimeKind.Utc).ToLocalTime().ToString("yyyy/MM/dd hh:mm tt"), infos[1].creationDate);
 
-        int estimates = LogCount("[EstimateMemoryUsage] hall");
+        int estimates = Host.LogCount("[EstimateMemoryUsage] hall");
         var list = Reply<ReceiveModelMemoryUsageListEvent>(new GetModelMemoryUsageListEvent()).modelMemoryUsageList;
         Assert.Equal(new[] { "chair.v2.gltf", "hall" }, list.Select(e => e.objectName).OrderBy(n => n));
-        Assert.Equal(estimates + 1, LogCount("[EstimateMemoryUsage] hall"));
+        Assert.Equal(estimates + 1, Host.LogCount("[EstimateMemoryUsage] hall"));
         Assert.Equal(2, Reply<TelemetryReturnSharedModelNumberEvent>(new TelemetryRetrieveSharedModelNumberEvent()).modelNumber);
     }
 
@@ -371,7 +374,7 @@ public class ModelTests
         string Text(string child) => dialog.Find(child).GetComponent<TMPro.TextMeshProUGUI>().text;
         Device();
         Join();
-        Http(HttpMethod.Post, "/room/join", new JsonObject { ["roomId"] = "room-0001", ["password"] = "meeting", ["userId"] = "user-0002" });
+        JoinSecondPlayer();
         foreach (var name in new[] { "a.gltf", "b.gltf" })
         {
             Http(HttpMethod.Post, "/room/models?token=" + Token, new JsonObject { ["url"] = Copy(), ["objectName"] = name, ["ownerName"] = "Second User", ["modelControlOwner"] = "user-0002" });
@@ -398,7 +401,7 @@ public class ModelTests
         EventBus.TriggerEvent(new VRMeetingMultiplayerChangeRoomDisplayGroupEvent(1));
         Engine.Step();
         EventBus.TriggerEvent(new VRMeetingMultiplayerChangeRoomDisplayGroupEvent(0));
-        Assert.True(Engine.RunUntil(() => LogCount(" nodes") == 2));
+        Assert.True(Engine.RunUntil(() => Host.LogCount(" nodes") == 2));
         Engine.Step(10);
         Assert.Same(device.transform, shown.placedObject.transform.parent);
         Assert.NotNull(shown.placedObject.GetComponentInChildren<StreamingModel>());
@@ -439,7 +442,7 @@ public class ModelTests
 
         arTest.OnClickARTest();
         Assert.False(office.activeSelf);
-        Assert.True(Engine.RunUntil(() => LogCount("[ARTestController] Join ArTestRoom Fail") == 1));
+        Assert.True(Engine.RunUntil(() => Host.LogCount("[ARTestController] Join ArTestRoom Fail") == 1));
         Assert.Contains(Engine.Log, l => l.message.Contains("<AR_TEST_ROOM_ID> failed: {\"error\":\"no room \\u003CAR_TEST_ROOM_ID\\u003E\"}"));
     }
 }

@@ -76,10 +76,10 @@ public class StreamingTests
     private static string[] ShownNodes(StreamingModel model) =>
         model.GetComponentsInChildren<MeshRenderer>().Select(r => r.name).OrderBy(n => n).ToArray();
 
-    private static void MoveCamera(float z, int frames = 1)
+    private static void MoveCamera(float z)
     {
         Camera.main.transform.position = new Vector3(0, 0, z);
-        Engine.Step(frames);
+        Engine.Step();
     }
 
     [Fact]
@@ -280,7 +280,6 @@ public class StreamingTests
     [Fact]
     public void DebuggerShowsTheStatisticsOfTheSample()
     {
-        Assert.DoesNotContain(Engine.Log, l => l.type == LogType.Exception);
         var controller = Controller(new Vector3(0, 0, -3));
         var model = Stream(controller, new Uri(Path.Combine(Host.RepoRoot, "example", "sample.gltf")).AbsoluteUri);
         var debugger = model.gameObject.AddComponent<StreamingModelDebugger>();
@@ -295,5 +294,6 @@ public class StreamingTests
         controller.streamControllerMonobehaviourConfiguration.viewerCamera.transform.position = new Vector3(0, 0, -5000);
         Engine.Step();
         Assert.StartsWith("Triangles: 12 / 1000000\nNodes: 1 / 3", debugger.textElementToUpdate.text);
+        Assert.DoesNotContain(Engine.Log, l => l.type == LogType.Exception);
     }
 }

@@ -51,12 +51,11 @@ public class VrSystemTests
     public void HeldControllerButtonGoesDownStaysPressedAndComesUp(string action, ButtonId button, Hand hand, bool touch)
     {
         Hand other = hand == Hand.LEFT ? Hand.RIGHT : Hand.LEFT;
-        string states = touch
-            ? HoldThreeFrames(action, () => input.GetTouchDown(button, hand), () => input.GetTouch(button, hand), () => input.GetTouchUp(button, hand))
-            : HoldThreeFrames(action, () => input.GetPressDown(button, hand), () => input.GetPress(button, hand), () => input.GetPressUp(button, hand));
-        string otherHand = touch
-            ? HoldThreeFrames(action, () => input.GetTouchDown(button, other), () => input.GetTouch(button, other), () => input.GetTouchUp(button, other))
-            : HoldThreeFrames(action, () => input.GetPressDown(button, other), () => input.GetPress(button, other), () => input.GetPressUp(button, other));
+        string Hold(Hand h) => touch
+            ? HoldThreeFrames(action, () => input.GetTouchDown(button, h), () => input.GetTouch(button, h), () => input.GetTouchUp(button, h))
+            : HoldThreeFrames(action, () => input.GetPressDown(button, h), () => input.GetPress(button, h), () => input.GetPressUp(button, h));
+        string states = Hold(hand);
+        string otherHand = Hold(other);
 
         Assert.Equal("D,P,P,U,", states);
         Assert.Equal(",,,,", otherHand);

@@ -298,7 +298,7 @@ public class WebViewTests
     public void LoggingOutDeletesTheAccountDomainsCookiesAndBeforeSignInTheFallbackDomains()
     {
         using var server = new PageServer();
-        Backend.Server.Start(Path.Combine(Host.RepoRoot, "001_VRMeeting/ProjectSettings/Server.json"));
+        Host.StartServer();
         var login = LoginView(out _);
         var urls = new List<string>();
         login.UrlChangedCallback = (url, type) => urls.Add(url);
