@@ -95,7 +95,7 @@ namespace Valsafen
             }
             var cameraPosition = camera.transform.position;
             var loaded = m_models.Where(m => m.IsInitialized).ToList();
-            var queue = new PriorityQueue<ModelImplementation.Node, float>();
+            var queue = new PriorityQueue<(ModelImplementation.Node node, float distance), float>();
             int used = 0;
             foreach (var model in loaded)
             {
@@ -107,12 +107,13 @@ namespace Valsafen
                 {
                     root.Selected = true;
                     used += m_options.alwaysCountRoots ? root.Triangles : 0;
-                    queue.Enqueue(root, -Priority(root, cameraPosition));
+                    Enqueue(queue, root, cameraPosition);
                 }
             }
-            while (queue.TryDequeue(out var node, out _))
+            while (queue.TryDequeue(out var entry, out _))
             {
-                if (node.Children.Count == 0 || !WantsRefinement(node, cameraPosition))
+                var node = entry.node;
+                if (node.Children.Count == 0 || !WantsRefinement(node, entry.distance))
                 {
                     continue;
                 }
@@ -127,7 +128,7 @@ namespace Valsafen
                 foreach (var child in node.Children)
                 {
                     child.Selected = true;
-                    queue.Enqueue(child, -Priority(child, cameraPosition));
+                    Enqueue(queue, child, cameraPosition);
                 }
             }
             foreach (var model in loaded)
@@ -149,16 +150,18 @@ namespace Valsafen
             return node.Model.WorldBounds(node, 0f).extents.magnitude * (1 + node.Model.QualityPriority);
         }
 
-        private float Priority(ModelImplementation.Node node, Vector3 cameraPosition)
+        /// <summary>Queues the node with its distance, nearer and larger nodes first.</summary>
+        private void Enqueue(PriorityQueue<(ModelImplementation.Node, float), float> queue, ModelImplementation.Node node, Vector3 cameraPosition)
         {
-            return Size(node) / Mathf.Max(Distance(node, cameraPosition), 1e-4f);
+            float distance = Distance(node, cameraPosition);
+            queue.Enqueue((node, distance), -Size(node) / Mathf.Max(distance, 1e-4f));
         }
 
         /// <summary>
         /// The hidden-node paddings are the hysteresis: a coarse node is refined within its refine
         /// distance plus creationPadding and stays refined within it plus removalPadding.
         /// </summary>
-        private bool WantsRefinement(ModelImplementation.Node node, Vector3 cameraPosition)
+        private bool WantsRefinement(ModelImplementation.Node node, float distance)
         {
             // A node without a mesh has no coarse form to show.
             if (node.Source.Mesh == null)
@@ -166,7 +169,7 @@ namespace Valsafen
                 return true;
             }
             float padding = !m_hiddenNodeSettings.enabled ? 0f : node.WasRefined ? m_hiddenNodeSettings.removalPadding : m_hiddenNodeSettings.creationPadding;
-            return Distance(node, cameraPosition) - padding < RefineDistance(node);
+            return distance - padding < RefineDistance(node);
         }
 
         private float Distance(ModelImplementation.Node node, Vector3 cameraPosition)
