@@ -1,5 +1,6 @@
 using Valsafen;
 using UnityEngine;
+using UnityEngine.Networking;
 
 [ExecuteInEditMode]
 public class StreamingModelPreview : MonoBehaviour

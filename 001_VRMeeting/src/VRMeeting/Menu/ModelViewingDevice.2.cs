@@ -1,10 +1,12 @@
 using CommonComponent;
 using CommonComponent.WebService.Entities;
+using SmartLocalization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
 using VRMeeting.Events.Draw3D;
 using VRMeeting.Events.Emoji;
 using VRMeeting.Events.LaserPen;
@@ -13,6 +15,7 @@ using VRMeeting.Events.ScreenCapture;
 using VRMeeting.Session;
 using VRMeeting.Settings;
 using VRMeeting.TimeUtils;
+using VRMeeting.UI;
 using VRMeeting.Users;
 using VRMeeting.Utility;
 

@@ -1,5 +1,6 @@
 using AssetBundleTool;
 using CommonComponent;
+using RestSharp;
 using CommonComponent.WebService.Entities;
 using System;
 using System.Collections;
@@ -10,10 +11,12 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using TriLibCore;
+using TriLibCore.Interfaces;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Rendering;
 using UnityEngine.Serialization;
+using UnityEngine.Video;
 using VRMeeting.Events;
 using VRMeeting.Events.Annotation;
 using VRMeeting.Events.Draw3D;
@@ -39,6 +42,7 @@ using VRMeeting.Menu;
 using VRMeeting.Multiplayer;
 using VRMeeting.NoneVR.UICanvas;
 using VRMeeting.Optimization.Memory;
+using VRMeeting.PlacedObjects;
 using VRMeeting.RecordMemory;
 using VRMeeting.Utility;
 
