@@ -258,6 +258,7 @@ public class ModelTests
         Join();
         Open();
         WaitForRoomModels(1);
+        Assert.True(Engine.RunUntil(() => Infos().Length == 1));
         var closeCommand = Reply<CloseModelCommandEvent>(new HostControlBeRequestedToLockShareEvent(true));
         Assert.True(closeCommand.immediately);
         Assert.True(ModelViewingDevice.IsHostLockedShare);

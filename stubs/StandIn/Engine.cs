@@ -25,6 +25,7 @@ namespace StandIn
         private static readonly List<Invocation> s_Invokes = new List<Invocation>();
         private static readonly List<(Object obj, float time)> s_PendingDestroy = new List<(Object, float)>();
         private static readonly Dictionary<string, int> s_Layers = new Dictionary<string, int>();
+        private static MethodInfo[] s_InitMethods;
         private static readonly FrameContext s_Context = new FrameContext();
         private static Thread s_MainThread;
 
@@ -87,8 +88,10 @@ namespace StandIn
             Desktop.Reset();
             LoadLayers();
             IsBooted = true;
-            foreach (var m in LoadAssemblies().SelectMany(a => a.GetTypes()).SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                         .Where(m => m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>() != null))
+            // The assemblies do not change within a process: they are searched once.
+            s_InitMethods ??= LoadAssemblies().SelectMany(a => a.GetTypes()).SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                .Where(m => m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>() != null).ToArray();
+            foreach (var m in s_InitMethods)
             {
                 Call(null, m);
             }
