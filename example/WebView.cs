@@ -28,14 +28,13 @@ public static partial class Program
         Commands["message"] = json => Page().PostMessage(json);
         Commands["closepopup"] = arg =>
         {
-            var popup = spawner.GetLastPopupWebView() as Component;
-            var page = popup == null ? null : popup.GetComponentInChildren<WebViewPrefab>();
-            if (page == null)
+            var popup = spawner.GetLastPopupWebView();
+            if (popup == null)
             {
                 Console.WriteLine("[Example] no popup is open");
                 return;
             }
-            ((StandaloneWebView)page.WebView).RequestClose();
+            ((StandaloneWebView)popup.GetComponentInChildren<WebViewPrefab>().WebView).RequestClose();
         };
 
         var login = new ViveportUserLoginCanvasWebViewMenuControllerImpl();

@@ -148,6 +148,7 @@ public class WebViewTests
         view.onCursorChanged = cursor => seen.Add("cursor " + cursor);
         view.onMessage = (first, second) => seen.Add($"message {first} {second}");
         WebViewOf(view).PostMessage(Message("isEditableChanged", "true"));
+        Engine.Step();
         Assert.Empty(seen);
 
         view.Show(true);
@@ -157,6 +158,7 @@ public class WebViewTests
         {
             WebViewOf(view).PostMessage(message);
         }
+        Engine.Step();
         Assert.Equal(new[] { "editable True False", "editable True True", "cursor IBeam", "cursor Hand", "cursor Pointer", "message share 42" }, seen);
     }
 
@@ -220,8 +222,9 @@ public class WebViewTests
         Assert.Same(popup.GetShareMaterial(), view.GetShareMaterial());
 
         popupWeb.RequestClose();
-        Engine.Step();
-        Assert.True(popup.GetComponentInChildren<WebViewPrefab>() == null && popupWeb.IsDisposed);
+        Engine.Step(2);
+        Assert.True(popup == null && popupWeb.IsDisposed && spawner.GetLastPopupWebView() == null);
+        Assert.Same(view.GetComponentInChildren<WebViewPrefab>().allRenderer.sharedMaterial, view.GetShareMaterial());
     }
 
     [Fact]

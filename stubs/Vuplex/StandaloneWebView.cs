@@ -11,6 +11,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -223,13 +224,13 @@ namespace Vuplex.WebView
         /// <summary>Host: the page posts a message (window.vuplex.postMessage), as JSON.</summary>
         public void PostMessage(string json)
         {
-            MessageEmitted?.Invoke(this, new EventArgs<string>(json));
+            SynchronizationContext.Current.Post(_ => MessageEmitted?.Invoke(this, new EventArgs<string>(json)), null);
         }
 
         /// <summary>Host: the page asks to close its window (window.close()).</summary>
         public void RequestClose()
         {
-            CloseRequested?.Invoke(this, EventArgs.Empty);
+            SynchronizationContext.Current.Post(_ => CloseRequested?.Invoke(this, EventArgs.Empty), null);
         }
 
         /// <summary>Host: the page opens url in a new window; the popup's web view, or this one in

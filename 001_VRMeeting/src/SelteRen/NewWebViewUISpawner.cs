@@ -5,11 +5,13 @@ namespace SelteRen
     /// <summary>
     /// Opens a page's popups in new browser panels beside the browser that asked for them. Each panel
     /// is a VuplexWebView, which adopts the popup's browser when it starts and, like its opener, has a
-    /// spawner of its own for the popups its page opens and closes.
+    /// spawner of its own for the popups its page opens and closes. A popup's spawner knows its opener,
+    /// so when the popup's page closes its window the panel goes too and is no longer the latest popup.
     /// </summary>
     public class NewWebViewUISpawner : MonoBehaviour, INewWebViewUISpawner
     {
         private IWebView lastPopupWebView;
+        private NewWebViewUISpawner opener;
 
         public void PopupNewWebViewUI(string url)
         {
@@ -17,7 +19,9 @@ namespace SelteRen
             GameObject popupObj = new GameObject("PopupWebView");
             popupObj.transform.SetParent(transform.parent, false);
             lastPopupWebView = popupObj.AddComponent<VuplexWebView>();
-            lastPopupWebView.SetNewBrowserUISpawner(popupObj.AddComponent<NewWebViewUISpawner>());
+            var popupSpawner = popupObj.AddComponent<NewWebViewUISpawner>();
+            popupSpawner.opener = this;
+            lastPopupWebView.SetNewBrowserUISpawner(popupSpawner);
             lastPopupWebView.SetUrl(url);
             lastPopupWebView.Show(true);
         }
@@ -29,6 +33,14 @@ namespace SelteRen
                 Debug.Log("[NewWebViewUISpawner][DestroyPopupWebviewObj]");
                 Destroy(lastPopupWebView.gameObject);
                 lastPopupWebView = null;
+            }
+            if (opener != null)
+            {
+                if (opener.lastPopupWebView != null && opener.lastPopupWebView.gameObject == gameObject)
+                {
+                    opener.lastPopupWebView = null;
+                }
+                Destroy(gameObject);
             }
         }
 
