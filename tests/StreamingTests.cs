@@ -229,6 +229,12 @@ public class StreamingTests
         wall.transform.position = new Vector3(0, 0, -3);
         Engine.Step(12);
         Assert.False(box.GetComponent<MeshRenderer>().enabled);
+        // Another controller going (its scene unloading) leaves the shared culler to this one.
+        var second = new GameObject("Second").AddComponent<StreamController>();
+        Engine.Step();
+        UnityEngine.Object.Destroy(second.gameObject);
+        Engine.Step(12);
+        Assert.False(box.GetComponent<MeshRenderer>().enabled);
         UnityEngine.Object.Destroy(wall.gameObject);
         Engine.Step(4);
         Assert.True(box.GetComponent<MeshRenderer>().enabled);

@@ -126,6 +126,10 @@ public class StreamController : MonoBehaviour
     /// win.
     /// </summary>
     private static StreamingOcclusionCulling streamingOcclusionCulling;
+    /// <summary>
+    /// The started controllers that use the shared culler; it is destroyed with the last of them.
+    /// </summary>
+    private static readonly HashSet<StreamController> m_occlusionCullingUsers = new();
 
     private static IColliderIDChecker m_colliderIDChecker;
 
@@ -198,6 +202,7 @@ public class StreamController : MonoBehaviour
                 streamControllerMonobehaviourConfiguration.cullingMask |= (1 << modelLayer);
                 streamingOcclusionCulling = new StreamingOcclusionCulling(streamControllerMonobehaviourConfiguration.timeSlicing, streamControllerMonobehaviourConfiguration.raysPerFrame, streamControllerMonobehaviourConfiguration.cullingMask, m_colliderIDChecker);
             }
+            m_occlusionCullingUsers.Add(this);
         }
     }
 
@@ -229,9 +234,12 @@ public class StreamController : MonoBehaviour
         {
             streamControllerMonobehaviourConfiguration.OnCameraChanged -= HandleCameraChanged;
         }
-        streamingOcclusionCulling?.OnDestroy();
-        // Reset to null so the next controller to Start creates a fresh culler.
-        streamingOcclusionCulling = null;
+        if (m_occlusionCullingUsers.Remove(this) && m_occlusionCullingUsers.Count == 0)
+        {
+            streamingOcclusionCulling?.OnDestroy();
+            // Reset to null so the next controller to Start creates a fresh culler.
+            streamingOcclusionCulling = null;
+        }
         m_destroyTokenWrapper?.CancelActiveToken();
         m_destroyTokenWrapper?.Dispose();
         m_implementation?.OnDestroy();

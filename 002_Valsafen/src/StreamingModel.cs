@@ -160,9 +160,9 @@ public class StreamingModel : MonoBehaviour
     /// <param name="onFail">callback to invoke when the model fails to load</param>
     public void SetLoadFailedCallback(Action<Exception> onFail)
     {
-        // Even a discarded implementation receives the callback; it is not stored for the next
-        // setup then.
-        if (m_implementation != null)
+        // A discarded or missing implementation cannot take the callback, so it is stored for the
+        // next SetupImpl.
+        if (m_implementation != null && !m_implementation.IsDiscarded)
         {
             m_implementation.OnLoadFail = onFail;
         }
