@@ -136,6 +136,7 @@ public class WebViewTests
         Assert.True(Engine.RunUntil(() => initialized == 1, 400));
         Assert.InRange(Time.time, 6f, 7f);
         Assert.True(firstPrefab == null);
+        Assert.Equal(1, view.transform.childCount);
         Assert.Equal("Late", WebViewOf(view).Title);
     }
 
@@ -280,21 +281,23 @@ public class WebViewTests
     {
         var login = LoginView(out var root);
         var results = new List<string>();
+        login.WaitWebPageFinished((status, message) => results.Add(status + " " + message));
         login.SetUrl(Page("Sign in"));
         login.InitCanvasWebView();
         login.WaitWebPageFinished((status, message) => results.Add(status + " " + message));
-        Assert.True(Engine.RunUntil(() => results.Count == 1));
+        Assert.True(Engine.RunUntil(() => results.Count == 2));
 
         login.WaitWebPageFinished((status, message) => results.Add(status + " " + message));
         login.SetUrl(new Uri(Path.Combine(Path.GetTempPath(), $"missing-{Guid.NewGuid():N}.html")).AbsoluteUri);
-        Assert.True(Engine.RunUntil(() => results.Count == 2));
+        Assert.True(Engine.RunUntil(() => results.Count == 3));
 
         Object.Destroy(root.GetComponentInChildren<CanvasWebViewPrefab>().gameObject);
         Engine.Step();
         login.WaitWebPageFinished((status, message) => results.Add(status + " " + message));
-        Assert.Equal("0 ", results[0]);
-        Assert.StartsWith("2 Vuplex.WebView.PageLoadFailedException: The web page failed to load", results[1]);
-        Assert.Equal("1 Webview not found", results[2]);
+        Assert.Equal("1 Webview not found", results[0]);
+        Assert.Equal("0 ", results[1]);
+        Assert.StartsWith("2 Vuplex.WebView.PageLoadFailedException: The web page failed to load", results[2]);
+        Assert.Equal("1 Webview not found", results[3]);
     }
 
     [Fact]

@@ -190,9 +190,9 @@ public class PDSVirtualDesktopManager : MonoBehaviour {
         // called.
         GrabMonitorClass grabMonitor = new GrabMonitorClass(renderTexture, 0, false, null, false, customUwcWindowTexture);
         grabMonitors.Add(grabMonitor);
-        // Listeners receive the desktop index, but the entry was appended to grabMonitors, so that
-        // index and the list position can differ.
-        OnDesktopTextureCapturedEvent?.Invoke(customUwcWindowTexture.desktopIndex);
+        // Listeners receive the entry's position in grabMonitors, the id every accessor takes; the
+        // desktop index can differ from it once a monitor was removed.
+        OnDesktopTextureCapturedEvent?.Invoke(grabMonitors.Count - 1);
     }
 
     private void OnWindowTextureRemoved(CustomUwcWindowTexture customUwcWindowTexture)
@@ -279,9 +279,8 @@ public class PDSVirtualDesktopManager : MonoBehaviour {
         int bottomRightX = grabMonitors[index].windowTexture.window.rawX + grabMonitors[index].windowTexture.window.rawWidth;
         int bottomRightY = grabMonitors[index].windowTexture.window.rawY + grabMonitors[index].windowTexture.window.rawHeight;
 
-        // Bounds are inclusive on both ends, so a point exactly one pixel past the right or bottom
-        // edge still counts as inside.
-        if (cursorPoint.x >= topLeftX && cursorPoint.x <= bottomRightX && cursorPoint.y >= topLeftY && cursorPoint.y <= bottomRightY)
+        // The right and bottom edges are exclusive: the pixel past them is the next monitor's.
+        if (cursorPoint.x >= topLeftX && cursorPoint.x < bottomRightX && cursorPoint.y >= topLeftY && cursorPoint.y < bottomRightY)
         {
             return true;
         }
@@ -317,7 +316,7 @@ public class PDSVirtualDesktopManager : MonoBehaviour {
                 return false;
             }
 
-            UwcWindow desktop = UwcManager.FindDesktop(monitorId);
+            UwcWindow desktop = grabMonitors[monitorId].windowTexture.window;
             if (desktop == null)
             {
                 Debug.LogError(string.Format("[PDSVirtualDesktopManager][isMonitorAvailable] monitor {0} NULL, return", monitorId));

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using UnityEngine;
 
 namespace Vuplex.WebView
 {
@@ -55,20 +54,8 @@ namespace Vuplex.WebView
     {
         public bool clickWithoutStealingFocus;
         public bool disableVideo;
-        /// <summary>Left as the running platform's own plugin unless the app sets it.</summary>
-        public WebPluginType[] preferredPlugins = { PlatformPlugin() };
-
-        private static WebPluginType PlatformPlugin()
-        {
-            switch (Application.platform)
-            {
-                case RuntimePlatform.Android: return WebPluginType.Android;
-                case RuntimePlatform.IPhonePlayer: return WebPluginType.iOS;
-                case RuntimePlatform.OSXEditor: case RuntimePlatform.OSXPlayer: return WebPluginType.Mac;
-                case RuntimePlatform.WindowsEditor: case RuntimePlatform.WindowsPlayer: return WebPluginType.Windows;
-                default: return WebPluginType.Mock;
-            }
-        }
+        /// <summary>Null (the running platform's own plugin) unless the app sets it.</summary>
+        public WebPluginType[] preferredPlugins;
     }
 
     public enum ProgressChangeType

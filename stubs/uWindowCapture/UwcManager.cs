@@ -30,8 +30,6 @@ namespace uWindowCapture
 
         public static Dictionary<int, UwcWindow> windows => instance.m_Windows;
 
-        public static UwcWindow FindDesktop(int index) => windows.Values.FirstOrDefault(w => w.isDesktop && w.desktopIndex == index);
-
         public static Point GetCursorPosition()
         {
             Vector2Int cursor = StandIn.Desktop.Cursor;

@@ -94,8 +94,8 @@ namespace CommonComponent
 
             var head = UnityEngine.XR.InputDevices.GetDeviceAtXRNode(UnityEngine.XR.XRNode.Head);
             // The matching below is case-sensitive, so the model name has to contain these
-            // substrings exactly as written.
-            string modelNumber = head.name;
+            // substrings exactly as written. No head device has no name: it matches nothing.
+            string modelNumber = head.name ?? string.Empty;
             Debug.Log("[OpenXRHmdManager] Device model number: " + modelNumber);
             string deviceSearchResult = string.Empty;
                 

@@ -20,7 +20,7 @@ namespace CommonComponent
         InputActionReference eyeGazeEyeRotationActionReference = null;
 
         Vector3 eyePosition;
-        Quaternion eyeRotation;
+        Quaternion eyeRotation = Quaternion.identity;
         Vector3 eyeGazeDirection;
 
         GameObject eyeCenterObj;
@@ -719,7 +719,7 @@ namespace CommonComponent
         private void UpdateEyeGazeState()
         {
             // These values are written by the action callbacks. Until the first callback arrives,
-            // the zero position and default quaternion from field initialisation are used.
+            // the zero position and identity rotation from field initialisation are used.
             eyeCenterObj.transform.position = eyePosition;
             eyeCenterObj.transform.rotation = eyeRotation;
             eyeGazeDirection = eyeCenterObj.transform.forward;

@@ -257,7 +257,7 @@ namespace SelteRen
 
         void DestroyWebViewPrefab()
         {
-            Destroy(_webViewPrefab);
+            Destroy(_webViewPrefab.gameObject);
             _webViewPrefab = null;
         }
         
@@ -271,9 +271,9 @@ namespace SelteRen
             _webViewPrefab.WebView.TitleChanged += OnTitleChangedFunc;
             _webViewPrefab.WebView.LoadFailed += OnLoadFailed;
             _webViewPrefab.WebView.Terminated += OnTerminatedFunc;
-            // Reads preferredPlugins[0]. Awake sets that array only for Windows and Mac, so on
-            // other platforms the field is as WebViewOptions leaves it.
-            if (option.preferredPlugins[0] != WebPluginType.Android)
+            // Reads preferredPlugins[0]. Awake sets that array only for Windows and Mac; on other
+            // platforms it is null and CloseRequested is not hooked.
+            if (option.preferredPlugins != null && option.preferredPlugins[0] != WebPluginType.Android)
             {
                 if (option.preferredPlugins[0] == WebPluginType.AndroidGecko ||
                     option.preferredPlugins[0] == WebPluginType.Windows ||
@@ -285,7 +285,7 @@ namespace SelteRen
                     {
                         Debug.Log("[VuplexWebView::CreateInstance] CloseRequested");
                         _webViewPrefab.Destroy();
-                        uiSpawner.DestroyPopupWebviewObj();
+                        uiSpawner?.DestroyPopupWebviewObj();
                     };
                 }
             }
@@ -372,10 +372,10 @@ namespace SelteRen
                 if (isShow == false)
                     return;
 
-                // Splits on commas and passes the first two parts. A value without a comma has no
-                // second part.
+                // Splits on commas and passes the first two parts. A value without a comma has an
+                // empty second part.
                 string[] result = value.Split(new char[] { ',' }, StringSplitOptions.None);
-                onMessage(result[0], result[1]);
+                onMessage?.Invoke(result[0], result.Length > 1 ? result[1] : string.Empty);
             }
         }
         private void OnPageLoadFailed(object sender, EventArgs e)
@@ -1021,8 +1021,8 @@ function isPasswordElement()
         public static void SetUserAgent(string nowUA)
         {
             Debug.Log(string.Format("VuplexWebView::SetUserAgent nowUA:{0} initialize:{1}, reset initialize to false", nowUA, isInitializedParms));
-            // Only Windows stores the new agent for the next Awake. Other platforms reapply the
-            // stored agent immediately, and nowUA is not used there.
+            // Only Windows stores the new agent for the next Awake. Other platforms apply nowUA
+            // immediately.
             if (Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.WindowsPlayer)
             {
                 userAgent = nowUA;
@@ -1030,7 +1030,7 @@ function isPasswordElement()
             }
             else
             {
-                Web.SetUserAgent(userAgent);
+                Web.SetUserAgent(nowUA);
             }
         }
 

@@ -113,8 +113,9 @@ namespace VRMeeting
         {
             // Before initialization completes, the request is retried once the Initialized event
             // fires, so this call returns without invoking the action. Each early call adds
-            // another handler, and each handler runs the wait again.
-            if (!isInitialize)
+            // another handler, and each handler runs the wait again. Without a web view there is
+            // nothing to wait for, and status 1 is reported below.
+            if (!isInitialize && canvasWebView != null)
             {
                 canvasWebView.Initialized += (sender, args) =>
                 {
@@ -222,7 +223,8 @@ namespace VRMeeting
 
                     // The web view material is given render queue 3000, the value used for
                     // transparent geometry, so it draws in that pass with the rest of the UI.
-                    canvasWebView.Material.renderQueue = 3000;
+                    if (canvasWebView.Material != null)
+                        canvasWebView.Material.renderQueue = 3000;
 
                     // The restricted key input helper is added only on Windows and macOS, matching
                     // the platforms accepted in IsNeedInitilizeKeyboardConstraintOnWebView.
@@ -240,8 +242,8 @@ namespace VRMeeting
             {
                 Debug.Log($"[ViveportUserLoginCanvasWebViewMenuControllerImpl::UnInitCanvasWebView] Destroy canvas webview.");
 
-                // Destroy is applied to the prefab component, not to its GameObject.
-                UnityEngine.Object.Destroy(canvasWebView);
+                // The prefab's GameObject goes with it, so no view is left under the login root.
+                UnityEngine.Object.Destroy(canvasWebView.gameObject);
                 canvasWebView = null;
             }
 

@@ -35,7 +35,8 @@ namespace UnityEngine.XR
 
         public bool isValid => m_Device != null && m_Device.connected;
 
-        public string name => isValid ? m_Device.name : "";
+        /// <summary>Null for a device that is not there.</summary>
+        public string name => isValid ? m_Device.name : null;
 
         public bool TryGetFeatureValue(InputFeatureUsage<bool> usage, out bool value)
         {

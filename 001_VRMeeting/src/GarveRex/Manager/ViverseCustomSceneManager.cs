@@ -537,9 +537,9 @@ namespace GarveRex.Manager
                 List<KeyValuePair<string, AudioSource>> listAudioSourceSetting = new List<KeyValuePair<string, AudioSource>>();
                 foreach (var item in theEvent.listAudioRegionSetting)
                 {
-                    // Entries without an AudioSource are skipped, so those regions fall back to
-                    // the default audio.
-                    if (null != item.voiceAudioSourceSetting)
+                    // Entries without an AudioSource or a subregion are skipped, so those regions
+                    // fall back to the default audio.
+                    if (null != item.voiceAudioSourceSetting && null != item.subRegion)
                     {
                         ISubregion subRegionInfo = item.subRegion.GetComponent<ISubregion>();
                         if (subRegionInfo != null)

@@ -180,8 +180,8 @@ namespace VRMeeting.DesktopViewer
             lock (lockObject)
             {
                 // Drains every queued update in one frame. While this loop runs, the capture
-                // thread's Enqueue blocks on the same lock, so slow texture uploads here also
-                // delay the next capture.
+                // thread's conversion and Enqueue block on the same lock, so slow texture uploads
+                // here also delay the next capture.
                 while (textureUpdateQueue.Count > 0)
                 {
                     TextureUpdateData updateData = textureUpdateQueue.Dequeue();
@@ -637,35 +637,37 @@ namespace VRMeeting.DesktopViewer
                 // 从DIB Section中直接获取像素数据
                 Marshal.Copy(pixelBits, pixelData, 0, pixelDataSize);
 
-                // 批量转换BGRA到RGBA
-                for (int i = 0; i < colorBufferSize; i++)
-                {
-                    int idx = i * 4;
-                    if (idx + 3 < pixelDataSize)
-                    {
-                        // GDI stores each pixel as B,G,R,A in memory, so bytes 2,1,0 become R,G,B.
-                        // The fourth byte is passed through as alpha without change.
-                        colorData[i] = new Color32(
-                            pixelData[idx + 2], // R
-                            pixelData[idx + 1], // G  
-                            pixelData[idx],     // B
-                            pixelData[idx + 3]  // A
-                        );
-                    }
-                    else
-                    {
-                        colorData[i] = Color.black;
-                    }
-                }
-
-                // 更新预缓存的数据对象
-                updateDataBuffers[monitorIndex].monitorIndex = monitorIndex;
-                updateDataBuffers[monitorIndex].width = width;
-                updateDataBuffers[monitorIndex].height = height;
-
-                // 将纹理更新任务加入队列
+                // colorData is the pooled array that Update uploads from, so it is written under
+                // the same lock: an upload never sees a frame half converted.
                 lock (lockObject)
                 {
+                    // 批量转换BGRA到RGBA
+                    for (int i = 0; i < colorBufferSize; i++)
+                    {
+                        int idx = i * 4;
+                        if (idx + 3 < pixelDataSize)
+                        {
+                            // GDI stores each pixel as B,G,R,A in memory, so bytes 2,1,0 become R,G,B.
+                            // The fourth byte is passed through as alpha without change.
+                            colorData[i] = new Color32(
+                                pixelData[idx + 2], // R
+                                pixelData[idx + 1], // G  
+                                pixelData[idx],     // B
+                                pixelData[idx + 3]  // A
+                            );
+                        }
+                        else
+                        {
+                            colorData[i] = Color.black;
+                        }
+                    }
+
+                    // 更新预缓存的数据对象
+                    updateDataBuffers[monitorIndex].monitorIndex = monitorIndex;
+                    updateDataBuffers[monitorIndex].width = width;
+                    updateDataBuffers[monitorIndex].height = height;
+
+                    // 将纹理更新任务加入队列
                     textureUpdateQueue.Enqueue(updateDataBuffers[monitorIndex]);
                 }
                 

@@ -249,7 +249,7 @@ namespace VRMeeting.UI.NPC
                     // append text
                     newChatBubbleCtrl.AppendChatText( inStr );
                     // update time
-                    newChatBubbleCtrl.UpdateTimeText( DateTime.Now.ToString( "HH:mm:ss tt" ) );
+                    newChatBubbleCtrl.UpdateTimeText( DateTime.Now.ToString( "hh:mm:ss tt" ) );
 
                     chatBubbles.Add( newChatBubbleCtrl );
 
@@ -549,10 +549,11 @@ namespace VRMeeting.UI.NPC
                 yield break;
             }
 
-            shownFullMode = true;
-
             // Delay to fix the ime problem
             yield return new WaitForSeconds( 0.1f );
+
+            // Set after the delay, so a run stopped by a second press does not leave it set.
+            shownFullMode = true;
 
             if( null != userInput )
             {

@@ -31,14 +31,30 @@ namespace VRMeeting.UI.NPC
 
 
         /// <summary>
-        /// Subscribing here and unsubscribing in OnDisable keeps handlers off the bus while the tag
-        /// is hidden. Each enable also resets the tag to the busy look.
+        /// The conversation events are heard for the tag's whole life, so the flag is still right
+        /// when a hidden tag is shown again.
+        /// </summary>
+        private void Awake()
+        {
+            EventBus.StartListeningEvent<StartAssistantConversationEvent>( OnStartAssistantConversationEvent );
+            EventBus.StartListeningEvent<StopAssistantConversationEvent>( OnStopAssistantConversationEvent );
+        }
+
+
+        private void OnDestroy()
+        {
+            EventBus.StopListeningEvent<StartAssistantConversationEvent>( OnStartAssistantConversationEvent );
+            EventBus.StopListeningEvent<StopAssistantConversationEvent>( OnStopAssistantConversationEvent );
+        }
+
+
+        /// <summary>
+        /// Subscribing here and unsubscribing in OnDisable keeps the status handlers off the bus
+        /// while the tag is hidden. Each enable also resets the tag to the busy look.
         /// </summary>
         private void OnEnable()
         {
             EventBus.StartListeningEvent<SetAiNpcUiStatusEvent>( OnSetAiNpcUiStatusEvent );
-            EventBus.StartListeningEvent<StartAssistantConversationEvent>( OnStartAssistantConversationEvent );
-            EventBus.StartListeningEvent<StopAssistantConversationEvent>( OnStopAssistantConversationEvent );
             EventBus.StartListeningEvent<SetAiNpcNameCardStatusEvent>( OnSetAiNpcNameCardStatusEvent );
 
             whiteBgImage.gameObject.SetActive( true );
@@ -49,8 +65,6 @@ namespace VRMeeting.UI.NPC
         private void OnDisable()
         {
             EventBus.StopListeningEvent<SetAiNpcUiStatusEvent>( OnSetAiNpcUiStatusEvent );
-            EventBus.StopListeningEvent<StartAssistantConversationEvent>( OnStartAssistantConversationEvent );
-            EventBus.StopListeningEvent<StopAssistantConversationEvent>( OnStopAssistantConversationEvent );
             EventBus.StopListeningEvent<SetAiNpcNameCardStatusEvent>( OnSetAiNpcNameCardStatusEvent );
         }
 
