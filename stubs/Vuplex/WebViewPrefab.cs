@@ -1,8 +1,8 @@
 // Stand-in for Vuplex's prefabs (WebViewPrefab in the 3D scene, CanvasWebViewPrefab on a UI canvas)
 // and its texture updater (MipmappedTextureUpdater): on its first frame a prefab creates its web view
 // (or adopts the one it was given) and raises Initialized; destroying it disposes the web view (its
-// object stays, as any component's does). Nothing is rendered: the view and video objects hold a MeshFilter and Renderer, and
-// pointer input is handed to the web view.
+// object stays, as any component's does). Nothing is rendered: the view and video objects hold a
+// MeshFilter and Renderer, and pointer input is handed to the web view.
 using System;
 using UnityEngine;
 using UnityEngine.UI;

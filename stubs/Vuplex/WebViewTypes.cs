@@ -44,9 +44,7 @@ namespace Vuplex.WebView
     {
         Android,
         AndroidGecko,
-        iOS,
         Mac,
-        Mock,
         Windows
     }
 
