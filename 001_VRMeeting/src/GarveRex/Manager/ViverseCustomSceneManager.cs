@@ -860,8 +860,7 @@ namespace GarveRex.Manager
             customSceneTransferData.destPositionX = theEvent.destinationObject.transform.position.x;
             customSceneTransferData.destPositionY = theEvent.destinationObject.transform.position.y;
             customSceneTransferData.destPositionZ = theEvent.destinationObject.transform.position.z;
-            var rotation = theEvent.destinationObject.transform.rotation;
-            var euler = rotation.eulerAngles;
+            var euler = theEvent.destinationObject.transform.rotation.eulerAngles;
             customSceneTransferData.destRotationX = euler.x;
             customSceneTransferData.destRotationY = euler.y;
             customSceneTransferData.destRotationZ = euler.z;
@@ -1347,9 +1346,9 @@ namespace GarveRex.Manager
 
             // No component of this type carries this name yet, so another one is added beside the
             // existing ones.
-            var source1 = sourceObject.transform.parent.gameObject.AddComponent<T>();
-            (source1 as InteractReactionBase).id = sourceObject.name;
-            return source1;
+            var newComponent = sourceObject.transform.parent.gameObject.AddComponent<T>();
+            (newComponent as InteractReactionBase).id = sourceObject.name;
+            return newComponent;
         }
         #endregion
 
@@ -1476,7 +1475,7 @@ namespace GarveRex.Manager
             if (null != ans)
             {
                 // A null id is stored as empty text.
-                ans.NpcId = string.IsNullOrEmpty(theEvent.npcId) ? "" : theEvent.npcId; ;
+                ans.NpcId = string.IsNullOrEmpty(theEvent.npcId) ? "" : theEvent.npcId;
                 ans.GuidePosition = go.transform.position;
                 // The rotation is stored as Euler angles taken from the marker's world rotation.
                 ans.GuideRotation = go.transform.rotation.eulerAngles;
