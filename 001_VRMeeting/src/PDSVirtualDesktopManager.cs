@@ -173,9 +173,9 @@ public class PDSVirtualDesktopManager : MonoBehaviour {
         // Keeps the pixel count near the encoder's area while matching the monitor's aspect.
         // Example: 1280x720 encode and a 2560x1080 monitor give height floor(sqrt(921600 / 2.370))
         // = 623 and width round(2.370 * 623) = 1477.
-        int pubTexHeight = Mathf.FloorToInt(Mathf.Sqrt((float)(encodeWidth * encodeHeight) / ((float)customUwcWindowTexture.window.rawWidth / (float)customUwcWindowTexture.window.rawHeight)));
+        int pubTexHeight = Mathf.FloorToInt(Mathf.Sqrt((float)(encodeWidth * encodeHeight) / ((float)customUwcWindowTexture.window.rawWidth / customUwcWindowTexture.window.rawHeight)));
         
-        RenderTexture renderTexture = new RenderTexture(Mathf.RoundToInt(((float)customUwcWindowTexture.window.rawWidth / (float)customUwcWindowTexture.window.rawHeight) * pubTexHeight), pubTexHeight, 0, RenderTextureFormat.ARGB32);
+        RenderTexture renderTexture = new RenderTexture(Mathf.RoundToInt(((float)customUwcWindowTexture.window.rawWidth / customUwcWindowTexture.window.rawHeight) * pubTexHeight), pubTexHeight, 0, RenderTextureFormat.ARGB32);
         renderTexture.name = "PDSVirtualDesktopManager-renderTex";
         renderTexture.autoGenerateMips = false;
         // Mips are enabled but not generated automatically; Update calls GenerateMips after each
@@ -201,7 +201,7 @@ public class PDSVirtualDesktopManager : MonoBehaviour {
             if (grabMonitors[i].windowTexture == customUwcWindowTexture && grabMonitors[i].windowTexture == customUwcWindowTexture) {
                 // Releases and destroys the GPU texture before the entry is dropped; only the
                 // first match is removed.
-                dme(ref grabMonitors[i].renderTexture);
+                ReleaseRenderTexture(ref grabMonitors[i].renderTexture);
                 grabMonitors.RemoveAt(i);
                 return;
             }
@@ -508,8 +508,7 @@ public class PDSVirtualDesktopManager : MonoBehaviour {
     public Vector2 GetCursorPositionByMonitorId(int monitorId) {
         if (isWinAndDx12)
         {
-            Vector2 cursorPoint = windowsDesktopCapturer.GetCursorPointOnMonitor(monitorId);
-            return cursorPoint;
+            return windowsDesktopCapturer.GetCursorPointOnMonitor(monitorId);
         }
         else
         {            
@@ -521,8 +520,7 @@ public class PDSVirtualDesktopManager : MonoBehaviour {
                 {
                     // Converts the screen cursor to monitor-local coordinates; Vector2.zero is
                     // also returned when the cursor is on another monitor.
-                    Vector2 cursorPoint = new Vector2((cursor.x - grabMonitors[monitorId].windowTexture.window.rawX), (cursor.y - grabMonitors[monitorId].windowTexture.window.rawY));
-                    return cursorPoint;
+                    return new Vector2((cursor.x - grabMonitors[monitorId].windowTexture.window.rawX), (cursor.y - grabMonitors[monitorId].windowTexture.window.rawY));
                 }
             }
         }
@@ -684,7 +682,7 @@ public class PDSVirtualDesktopManager : MonoBehaviour {
     /// <summary>
     /// Takes the texture by ref so the caller's field is set to null after release.
     /// </summary>
-    internal static void dme(ref RenderTexture rt)
+    internal static void ReleaseRenderTexture(ref RenderTexture rt)
     {
         // The Unity bool conversion also treats an already destroyed texture as absent.
         if (!rt)

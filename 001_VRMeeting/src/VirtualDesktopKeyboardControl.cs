@@ -55,7 +55,7 @@ public class VirtualDesktopKeyboardControl : MonoBehaviour
         // Resets shared keyboard translation state before this spawner claims the keyboard for the
         // virtual desktop.
         MultiKeyboardTransHandler.Reset();
-        MultiLanguageKeyboardManager keyboardManager = (MultiLanguageKeyboardManager)ManagerComponent<MultiLanguageKeyboardManager>.Instance;
+        MultiLanguageKeyboardManager keyboardManager = ManagerComponent<MultiLanguageKeyboardManager>.Instance;
         if (keyboardManager == null)
         {
             Debug.Log("[VirtualDesktopKeyboardControl][CreatOrOpenKeyboard] keyboardManager NULL, return");
@@ -83,7 +83,7 @@ public class VirtualDesktopKeyboardControl : MonoBehaviour
 
     public void ClearInputString()
     {
-        MultiLanguageKeyboardManager keyboardManager = (MultiLanguageKeyboardManager)ManagerComponent<MultiLanguageKeyboardManager>.Instance;
+        MultiLanguageKeyboardManager keyboardManager = ManagerComponent<MultiLanguageKeyboardManager>.Instance;
         if (keyboardManager == null)
         {
             Debug.Log("[VirtualDesktopKeyboardControl][ClearInputString] keyboardManager NULL, return");
