@@ -52,7 +52,7 @@ namespace VRMeeting.DesktopViewer
         /// </summary>
         private Queue<TextureUpdateData> textureUpdateQueue = new Queue<TextureUpdateData>(); // 纹理更新队列
 
-        // 内存池化（早版优化）
+        // 内存池化
         private byte[][] pixelDataBuffers; // 像素数据缓冲池
         /// <summary>
         /// One array per monitor, reused every frame and shared with the queued update data.
@@ -225,7 +225,7 @@ namespace VRMeeting.DesktopViewer
             InitializeBuffers();
         }
         
-        // 初始化内存池（早版优化 - 内存池化）
+        // 初始化内存池（内存池化）
         void InitializeBuffers()
         {
             // With no monitors found, the existing pools are left as they were.
@@ -425,7 +425,7 @@ namespace VRMeeting.DesktopViewer
             Debug.Log("[CaptureThreadLoop] Capture thread loop ended");
         }
 
-        // 后台捕获所有显示器（优化版）
+        // 后台捕获所有显示器
         void CaptureAllDesktopsInThread()
         {
             if (displayInfos == null)
@@ -440,7 +440,7 @@ namespace VRMeeting.DesktopViewer
             }
         }
 
-        // 后台捕获指定显示器（优化版）
+        // 后台捕获指定显示器
         void CaptureSpecifiedDesktopsInThread()
         {
             if (displayInfos == null || captureMonitorIndices == null)
@@ -457,7 +457,7 @@ namespace VRMeeting.DesktopViewer
             }
         }
 
-        // 后台线程中根据索引截图显示器（优化版）
+        // 后台线程中根据索引截图显示器
         void CaptureDesktopByIndexInThread(int monitorIndex)
         {
             if (threadShouldStop || monitorIndex >= displayInfos.Count || monitorIndex < 0)
@@ -594,7 +594,7 @@ namespace VRMeeting.DesktopViewer
             }
         }
         
-        // 后台线程中处理像素数据（早版优化 - 使用内存池）
+        // 后台线程中处理像素数据（使用内存池）
         bool ProcessPixelDataInThread(IntPtr pixelBits, int width, int height, int monitorIndex)
         {
             try
@@ -1466,7 +1466,7 @@ namespace VRMeeting.DesktopViewer
                 }
             }
             
-            // 清理内存池（早版优化）
+            // 清理内存池
             pixelDataBuffers = null;
             colorBuffers = null;
             updateDataBuffers = null;
