@@ -281,7 +281,7 @@ namespace SelteRen
                 {
                     //NOTE: only these plugins support CloseRequested.
                     //https://developer.vuplex.com/webview/IWebView
-                    _webViewPrefab.WebView.CloseRequested += (s3, e3) =>
+                    _webViewPrefab.WebView.CloseRequested += (sender, e) =>
                     {
                         Debug.Log("[VuplexWebView::CreateInstance] CloseRequested");
                         _webViewPrefab.Destroy();
@@ -295,8 +295,8 @@ namespace SelteRen
         private void WebView_MessageEmitted(object sender, EventArgs<string> e)
         {
             string json = e.Value;
-            string message = JsonUtility.FromJson<Vuplex.WebView.Internal.BridgeMessage>(json).type;
-            if(message == "isEditableChanged")
+            string messageType = JsonUtility.FromJson<Vuplex.WebView.Internal.BridgeMessage>(json).type;
+            if(messageType == "isEditableChanged")
             {
                 string value = Vuplex.WebView.Internal.StringBridgeMessage.ParseValue(json);
                 Debug.Log("VuplexWebView:WebView_MessageEmitted -- isEditableChanged:" + value);
@@ -320,7 +320,7 @@ namespace SelteRen
                     onNodeEditableChanged("", nowIsEditable, false);
                 }
             }
-            else if (message == "isPasswordElement")
+            else if (messageType == "isPasswordElement")
             {
                 string value = Vuplex.WebView.Internal.StringBridgeMessage.ParseValue(json);
                 Debug.Log("VuplexWebView:WebView_MessageEmitted -- isPasswordElement:" + value);
@@ -340,7 +340,7 @@ namespace SelteRen
                     onNodeEditableChanged("", nowIsEditable, isPassword);
                 }
             }
-            else if(message == "cursorTypeChanged")
+            else if(messageType == "cursorTypeChanged")
             {
                 string value = Vuplex.WebView.Internal.StringBridgeMessage.ParseValue(json);
                 Debug.Log("VuplexWebView:WebView_MessageEmitted -- cursorTypeChanged:" + value);
@@ -365,7 +365,7 @@ namespace SelteRen
                     onCursorChanged(nowCursor);
                 }
             }
-            else if (message == "OnMessage")
+            else if (messageType == "OnMessage")
             {
                 string value = Vuplex.WebView.Internal.StringBridgeMessage.ParseValue(json);
                 Debug.Log("VuplexWebView:WebView_MessageEmitted -- onMessage:" + value);
