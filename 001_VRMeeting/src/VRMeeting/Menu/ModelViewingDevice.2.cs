@@ -457,24 +457,24 @@ namespace VRMeeting.Menu
         {
             Debug.Log("[ModelViewingDevice][OnRetrievePlacedSharedModelsEvent][Enter]");
             List<VRMeeting.PlacedObjects.PlacedObjectInfo> allSharedModelInfos = new List<VRMeeting.PlacedObjects.PlacedObjectInfo>();
-            VRMeeting.Users.UsersDataHandler was = VRMeetingDataManager.instance.UsersData;
+            VRMeeting.Users.UsersDataHandler usersData = VRMeetingDataManager.instance.UsersData;
             // The field is replaced with a fresh list from GetAllSharedModels before it is
             // iterated, so the info returned reflects current models.
             this.sharedModels = GetAllSharedModels();
             this.sharedModels.ForEach(x =>
             {
-                var model = x.metadata;
-                string ownerName = (!string.IsNullOrWhiteSpace(model.ownerName)) ? model.ownerName : "-";
+                var metadata = x.metadata;
+                string ownerName = (!string.IsNullOrWhiteSpace(metadata.ownerName)) ? metadata.ownerName : "-";
 
                 //UTC time zone to Local time zone
-                DateTime dtDateTime = VRMeeting.TimeUtils.TimeUtility.GetDateTimeFromTimeStamp(model.createTimeStamp);
+                DateTime dtDateTime = VRMeeting.TimeUtils.TimeUtility.GetDateTimeFromTimeStamp(metadata.createTimeStamp);
                 dtDateTime = dtDateTime.ToLocalTime();
 
                 string creationDate = dtDateTime.ToString("yyyy/MM/dd hh:mm tt");
-                bool isOwn = model.modelControlOwner == was.Me.Profile.Id;
+                bool isOwn = metadata.modelControlOwner == usersData.Me.Profile.Id;
                 // The file type is the text after the last dot. A name with no dot gives the whole
                 // name, and an empty name gives an empty string.
-                var splits = model.objectName.Split('.');
+                var splits = metadata.objectName.Split('.');
                 var fileType = splits[splits.Length - 1];
                 // -1 marks a memory size that could not be estimated because the model has no
                 // estimator component.
@@ -495,7 +495,7 @@ namespace VRMeeting.Menu
                     modelMemoryUsageMB = estimator.EstimateMemoryUsage(x.metadata.objectName, x.metadata.ownerName, x.metadata.textureAccumulatedSize, x.metadata.IsPolygonStreaming);
                 }
 
-                VRMeeting.PlacedObjects.SharedModelPlacedInfo modelPlacedInfo = new VRMeeting.PlacedObjects.SharedModelPlacedInfo(x.Model, model.objectName, model.modelControlOwner, ownerName, creationDate, fileType, isOwn, x.ID, model.IsPolygonStreaming, modelMemoryUsageMB, model.fileSize, model.displayGroup);
+                VRMeeting.PlacedObjects.SharedModelPlacedInfo modelPlacedInfo = new VRMeeting.PlacedObjects.SharedModelPlacedInfo(x.Model, metadata.objectName, metadata.modelControlOwner, ownerName, creationDate, fileType, isOwn, x.ID, metadata.IsPolygonStreaming, modelMemoryUsageMB, metadata.fileSize, metadata.displayGroup);
                 allSharedModelInfos.Add(modelPlacedInfo);
             }
             );
@@ -508,7 +508,7 @@ namespace VRMeeting.Menu
         {
             Debug.Log("[ModelViewingDevice][OnGetContentWindowTextureMemoryUsageListEvent]");
             List<VRMeeting.RecordMemory.ModelMemoryUsageEstimator> list = new List<VRMeeting.RecordMemory.ModelMemoryUsageEstimator>();
-            var was = VRMeetingDataManager.instance.UsersData;
+            var usersData = VRMeetingDataManager.instance.UsersData;
             this.sharedModels = GetAllSharedModels();
             this.sharedModels.ForEach(x =>
             {
