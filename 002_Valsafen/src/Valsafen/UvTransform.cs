@@ -5,7 +5,7 @@ namespace Valsafen
 {
     internal struct UvTransform
     {
-        public const float TODEGREES = 180 / 3.14159265358979323846f;
+        public const float TODEGREES = 180 / math.PI;
 
         public float rotation;
         public float2 scale;
