@@ -3,7 +3,7 @@
 // Direct3D11 by default) pick the capture path. Places the PDSVirtualDesktopManager with its texture
 // manager, the remote desktop manager and a virtual desktop content window's menu with its keyboard
 // control, whose desktop is a remote one. The desktop's monitors are the setting
-// 001_VRMeeting/ProjectSettings/Desktop.json. `monitor <id>` shows a monitor and prints its texture,
+// VRMeeting/ProjectSettings/Desktop.json. `monitor <id>` shows a monitor and prints its texture,
 // `mouse <id> <x> <y> <move|leftdown|leftup|rightdown|rightup|wheelup|wheeldown>` works the mouse
 // there (not on macOS) and prints the desktop's cursor and mouse events.
 using System;

@@ -17,8 +17,8 @@ public static partial class Program
     {
         var root = FindRoot();
         Engine.EchoLog = true;
-        Engine.Boot(Path.Combine(root, "001_VRMeeting"), Path.Combine(root, "002_Valsafen"));
-        Backend.Server.Start(Path.Combine(root, "001_VRMeeting", "ProjectSettings", "Server.json"));
+        Engine.Boot(Path.Combine(root, "VRMeeting"), Path.Combine(root, "Valsafen"));
+        Backend.Server.Start(Path.Combine(root, "VRMeeting", "ProjectSettings", "Server.json"));
         SetupVrSystem();
         SetupAssistant();
         SetupWebView();
@@ -54,7 +54,7 @@ public static partial class Program
     private static string FindRoot()
     {
         var dir = AppContext.BaseDirectory;
-        while (dir != null && !Directory.Exists(Path.Combine(dir, "001_VRMeeting")))
+        while (dir != null && !Directory.Exists(Path.Combine(dir, "VRMeeting")))
         {
             dir = Path.GetDirectoryName(dir);
         }

@@ -14,7 +14,7 @@ public static class Host
     private static string FindRoot()
     {
         var dir = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(dir, "001_VRMeeting")))
+        while (!Directory.Exists(Path.Combine(dir, "VRMeeting")))
         {
             dir = Path.GetDirectoryName(dir);
         }
@@ -23,11 +23,11 @@ public static class Host
 
     public static void Boot()
     {
-        Engine.Boot(Path.Combine(RepoRoot, "001_VRMeeting"), Path.Combine(RepoRoot, "002_Valsafen"));
+        Engine.Boot(Path.Combine(RepoRoot, "VRMeeting"), Path.Combine(RepoRoot, "Valsafen"));
     }
 
     /// <summary>Starts the server stand-in at the meeting app's Server.json (once per process).</summary>
-    public static void StartServer() => Backend.Server.Start(Path.Combine(RepoRoot, "001_VRMeeting/ProjectSettings/Server.json"));
+    public static void StartServer() => Backend.Server.Start(Path.Combine(RepoRoot, "VRMeeting/ProjectSettings/Server.json"));
 
     public static int LogCount(string text) => Engine.Log.Count(l => l.message.Contains(text));
 }

@@ -257,7 +257,7 @@ public class StreamingTests
     [Fact]
     public void WithoutTheLayerStreamsWithoutCullingOnTheMainCamera()
     {
-        Engine.Boot(Path.Combine(Host.RepoRoot, "001_VRMeeting"));
+        Engine.Boot(Path.Combine(Host.RepoRoot, "VRMeeting"));
         var controller = Controller(new Vector3(0, 0, -40));
         var model = Stream(controller, TwoRoots);
         Load(model);

@@ -1,6 +1,6 @@
 // Stand-in for every server the app talks to (meeting web API and rooms, AI assistant service,
 // remote desktop agent, account service): one small HttpListener on this machine, at the base URL of
-// 001_VRMeeting/ProjectSettings/Server.json. Each route computes its answer from the request and
+// VRMeeting/ProjectSettings/Server.json. Each route computes its answer from the request and
 // the state it keeps; the route files beside this one register them.
 using System;
 using System.Collections.Generic;
