@@ -198,7 +198,7 @@ public class PDSVirtualDesktopManager : MonoBehaviour {
     private void OnWindowTextureRemoved(CustomUwcWindowTexture customUwcWindowTexture)
     {
         for (int i = 0; i < grabMonitors.Count; i++) {
-            if (grabMonitors[i].windowTexture == customUwcWindowTexture && grabMonitors[i].windowTexture == customUwcWindowTexture) {
+            if (grabMonitors[i].windowTexture == customUwcWindowTexture) {
                 // Releases and destroys the GPU texture before the entry is dropped; only the
                 // first match is removed.
                 ReleaseRenderTexture(ref grabMonitors[i].renderTexture);
